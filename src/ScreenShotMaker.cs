@@ -1,0 +1,79 @@
+using System.Collections;
+using UnityEngine;
+using System.IO;
+
+/// <summary>
+/// Скриншоты экрана
+/// </summary>
+public class ScreenShotMaker : MonoBehaviour
+{
+    [SerializeField] private Camera camera;
+    [SerializeField] private Canvas canvas;
+    [SerializeField] private RenderTexture iPhonePlus;
+    [SerializeField] private RenderTexture iPadPro;
+
+    private void Update()
+    {
+        if(Input.GetKeyDown(KeyCode.C))
+        {
+            StartCoroutine(MakeScreenShots());
+        }
+    }
+
+    private IEnumerator MakeScreenShots()
+    {
+        int n = 0;
+        if (PlayerPrefs.HasKey("ScreenShotNumber"))
+        {
+            n = PlayerPrefs.GetInt("ScreenShotNumber");
+        }
+        n++;
+
+        camera.targetTexture = iPhonePlus;
+        yield return new WaitForEndOfFrame();
+
+        Texture2D tex = new Texture2D(iPhonePlus.width, iPhonePlus.height, TextureFormat.RGB24, false);
+        RenderTexture.active = iPhonePlus;
+
+        camera.Render();
+
+        tex.ReadPixels(new Rect(0, 0, iPhonePlus.width, iPhonePlus.height), 0, 0);
+
+        tex.Apply();
+
+        byte[] bytes = tex.EncodeToPNG();
+        Destroy(tex);
+
+        string screenShotPath = Application.persistentDataPath + "/" + "iPhonePlus" + "_" + n.ToString() + ".png";
+        File.WriteAllBytes(screenShotPath, bytes);
+
+        camera.targetTexture = null;
+
+        yield return new WaitForEndOfFrame();
+
+
+        camera.targetTexture = iPadPro;
+        canvas.SendMessage("Awake");
+        canvas.SendMessage("Start");
+        yield return new WaitForEndOfFrame();
+
+        tex = new Texture2D(iPadPro.width, iPadPro.height, TextureFormat.RGB24, false);
+        RenderTexture.active = iPadPro;
+        tex.ReadPixels(new Rect(0, 0, iPadPro.width, iPadPro.height), 0, 0);
+
+        tex.Apply();
+
+        bytes = tex.EncodeToPNG();
+        Destroy(tex);
+
+        screenShotPath = Application.persistentDataPath + "/" + "iPadPro" + "_" + n.ToString() + ".png";
+        File.WriteAllBytes(screenShotPath, bytes);
+
+
+        PlayerPrefs.SetInt("ScreenShotNumber", n);
+
+        camera.targetTexture = null;
+
+        Debug.Log("Screenshots saved to: " + screenShotPath);
+    }
+}
