@@ -95,6 +95,10 @@ public class AdsManager : BaseGameManager<AdsManager>, IStoreListener
 
     public void ShowInterstitial()
     {
+        if (!PlayerPrefs.HasKey("NoAds") && IronSource.Agent.isInterstitialReady())
+        {
+            IronSource.Agent.showInterstitial();
+        }
     }
 
     /// <summary>

@@ -58,6 +58,10 @@ public class Garnet : Level
         for (int i = 0; i < seedsOnRadiuses.Count; i++)
         {
             int indexOfFirstSeed = -1;
+            bombSeedsIndexes.Clear();
+            badSeedsIndexes.Clear();
+            laserSeedsIndexes.Clear();
+            colorSeedsIndexes.Clear();
             // Only the outer ring gets the gameplay-changing seed, and only when the level sets
             // one; otherwise indexOfFirstSeed stays -1.
             if (i == 0 && gameplayChangingSeedType != GameplayChangingSeedType.GCST_None)
@@ -80,12 +84,6 @@ public class Garnet : Level
                     badSeedsIndexes.Add(seedsOnRadiuses[i] - 1);
                 }
             }
-            // These clears run after the neighbours of the first seed are added, so those bad-seed
-            // entries never survive.
-            bombSeedsIndexes.Clear();
-            badSeedsIndexes.Clear();
-            laserSeedsIndexes.Clear();
-            colorSeedsIndexes.Clear();
 
             // Seed indexes are global across rings: ring i occupies [prevRange, range). With rings
             // of 20 and 16, ring 1 uses 20 to 35.
@@ -579,7 +577,7 @@ public class Garnet : Level
         {
             if (seeds[i].seedType == Seed.SeedType.Good || seeds[i].seedType == Seed.SeedType.Bad)
             {
-                if (seeds[i].seedState == Seed.SeedState.Normal)
+                if (seeds[i].seedState == Seed.SeedState.Default)
                 {
                     apprSeedsCounter++;
                 }
@@ -587,7 +585,7 @@ public class Garnet : Level
         }
         
         int cycle = 0;
-        // Up to 5 distinct seeds in the current ring are picked. The cap counts only Normal good
+        // Up to 5 distinct seeds in the current ring are picked. The cap counts only Default good
         // and bad seeds, yet the picker accepts any type not Eaten or Respawn.
         while (cycle < Mathf.Min(5, apprSeedsCounter))
         {
@@ -651,9 +649,9 @@ public class Garnet : Level
 
         for (int i = 0; i < neighbours.Count; i++)
         {
-            // Counters are updated only for targets still Normal after the one-second delay, so
+            // Counters are updated only for targets still Default after the one-second delay, so
             // seeds eaten meanwhile are not counted twice.
-            if (neighbours[i].seedState == Seed.SeedState.Normal)
+            if (neighbours[i].seedState == Seed.SeedState.Default)
             {
                 if (neighbours[i].seedType == Seed.SeedType.Good)
                 {
@@ -829,7 +827,7 @@ public class Garnet : Level
             }
             for (int i = 0; i < seeds.Count; i++)
             {
-                if (i < summRow && seeds[i].seedType == Seed.SeedType.Bad && seeds[i].seedState == Seed.SeedState.Normal)
+                if (i < summRow && seeds[i].seedType == Seed.SeedType.Bad && seeds[i].seedState == Seed.SeedState.Default)
                 {
                     badSeeds.Add(seeds[i]);
                 }
@@ -840,7 +838,7 @@ public class Garnet : Level
             // A worm waits until the chosen seed opens, then rechecks its state because the seed
             // may have been eaten in the meantime.
             yield return new WaitUntil(() => badSeeds[k].IsOpened());
-            if(badSeeds[k].seedState == Seed.SeedState.Normal)
+            if(badSeeds[k].seedState == Seed.SeedState.Default)
                 badSeeds[k].WormGetOut();
             yield return new WaitForSeconds(5.0f);
         }
@@ -849,7 +847,7 @@ public class Garnet : Level
     {
         int index = seeds.IndexOf(seed);
         // Walks forward from the seed with wrap-around across all rings and returns the first
-        // Normal good seed, or null if there is none.
+        // Default good seed, or null if there is none.
         for (int i = 1; i < seeds.Count; i++)
         {
             int j = index + i;
@@ -858,7 +856,7 @@ public class Garnet : Level
                 j = index - seeds.Count + i;
             }
 
-            if (seeds[j].seedType == Seed.SeedType.Good && seeds[j].seedState == Seed.SeedState.Normal)
+            if (seeds[j].seedType == Seed.SeedType.Good && seeds[j].seedState == Seed.SeedState.Default)
             {
                 return seeds[j];
             }

@@ -72,7 +72,7 @@ public class Shrink : Level
 
         // Both ring neighbours of the special seed become bad seeds, wrapping at the ends. With 20
         // seeds and slot 19, the neighbours are 0 and 18.
-        if (gameplayChangingSeedType != GameplayChangingSeedType.GCST_no)
+        if (gameplayChangingSeedType != GameplayChangingSeedType.GCST_None)
         {
             gameplayChangingSeedNumber = Random.Range(0, seedsAmount);
             if (gameplayChangingSeedNumber + 1 < seedsAmount)
@@ -230,9 +230,7 @@ public class Shrink : Level
         {
             counter++;
             int number = Random.Range(0, seedsAmount);
-            // Colour slots are not excluded in this check. At creation the Bad branch is tested
-            // first, so a colour slot drawn here becomes Bad.
-            if (!badSeedsNumbers.Contains(number) && !bombNumbers.Contains(number) && !laserNumbers.Contains(number) && number != gameplayChangingSeedNumber)
+            if (!badSeedsNumbers.Contains(number) && !colorNumbers.Contains(number) && !bombNumbers.Contains(number) && !laserNumbers.Contains(number) && number != gameplayChangingSeedNumber)
             {
                 badSeedsNumbers.Add(number);
             }
@@ -314,9 +312,8 @@ public class Shrink : Level
             float r = radius;
             float _angle = angles[i] * Mathf.Deg2Rad;
             // Scale is this arc relative to an even share, times radius, times 20/seedsAmount.
-            // 360/seedsAmount is integer division, so 7 seeds give 51, not 51.43. With 20 seeds,
-            // an 18-degree arc and radius 2, the scale is 18/18 * 2 * 1 = 2.
-            float rot = angleSizes[i] / (360 / seedsAmount) * radius * (20f / seedsAmount);
+            // With 20 seeds, an 18-degree arc and radius 2, the scale is 18/18 * 2 * 1 = 2.
+            float rot = angleSizes[i] / (360f / seedsAmount) * radius * (20f / seedsAmount);
 
             // Sin feeds x and cos feeds y, so angle 0 points straight up and angles grow
             // clockwise. The -angle rotation turns each seed to face outward.
@@ -351,7 +348,7 @@ public class Shrink : Level
         {
             float r = radius;
             float _angle = angles[i] * Mathf.Deg2Rad;
-            float rot = angleSizes[i] / (360 / seedsAmount) * radius * (20f / seedsAmount);
+            float rot = angleSizes[i] / (360f / seedsAmount) * radius * (20f / seedsAmount);
             if (seeds[i].lineRend != null)
             {
                 seeds[i].lineRend.SetPosition(0, new Vector3(0, 0, 0));
@@ -425,7 +422,7 @@ public class Shrink : Level
             Seed seed = seeds[i];
             float r = radius;
             float _angle = angles[i] * Mathf.Deg2Rad;
-            float rot = angleSizes[i] / (360 / seedsAmount) * radius * (20f / seedsAmount);
+            float rot = angleSizes[i] / (360f / seedsAmount) * radius * (20f / seedsAmount);
             seed.transform.localPosition = new Vector3(r * Mathf.Sin(_angle), r * Mathf.Cos(_angle), 0);
             seed.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, -angles[i]));
             seed.transform.localScale = new Vector3(rot, rot, 1);
@@ -507,7 +504,7 @@ public class Shrink : Level
         {
             if (seeds[i].seedType == Seed.SeedType.Good || seeds[i].seedType == Seed.SeedType.Bad)
             {
-                if (seeds[i].seedState == Seed.SeedState.Free)
+                if (seeds[i].seedState == Seed.SeedState.Default)
                 {
                     emptySeedsLeft++;
                 }
@@ -584,15 +581,15 @@ public class Shrink : Level
 
         for (int i = 0; i < neighbours.Count; i++)
         {            
-            if (neighbours[i].seedState == Seed.SeedState.Free && neighbours[i].seedType == Seed.SeedType.Good)
+            if (neighbours[i].seedState == Seed.SeedState.Default && neighbours[i].seedType == Seed.SeedType.Good)
             {
                 GoodSeedEaten();
             }
-            if (neighbours[i].seedState == Seed.SeedState.Free && neighbours[i].seedType == Seed.SeedType.Respawn)
+            if (neighbours[i].seedState == Seed.SeedState.Default && neighbours[i].seedType == Seed.SeedType.Respawn)
             {
                 GoodSeedEaten();
             }
-            if (neighbours[i].seedState == Seed.SeedState.Free && neighbours[i].seedType == Seed.SeedType.Bad && neighbours[i].seedState == Seed.SeedState.Worm)
+            if (neighbours[i].seedState == Seed.SeedState.Default && neighbours[i].seedType == Seed.SeedType.Bad && neighbours[i].seedState == Seed.SeedState.Worm)
             {
                 WormEaten(neighbours[i].wormSize);
             }
@@ -742,7 +739,7 @@ public class Shrink : Level
             List<Seed> bads = new List<Seed>();
             foreach (Seed s in seeds)
             {
-                if (s.seedType == Seed.SeedType.Bad && s.seedState == Seed.SeedState.Free)
+                if (s.seedType == Seed.SeedType.Bad && s.seedState == Seed.SeedState.Default)
                 {
                     bads.Add(s);
                 }
@@ -767,7 +764,7 @@ public class Shrink : Level
             {
                 i = startIndex - seeds.Count + _i;
             }
-            if (seeds[i].seedType == Seed.SeedType.Good && seeds[i].seedState == Seed.SeedState.Free)
+            if (seeds[i].seedType == Seed.SeedType.Good && seeds[i].seedState == Seed.SeedState.Default)
             {
                 return seeds[i];
             }

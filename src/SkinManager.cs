@@ -114,7 +114,7 @@ public class SkinManager : BaseGameManager<SkinManager>
 
     public bool IsSkinUnlocked(int n)
     {
-        return true;
+        return skinsUnlocked[n];
     }
 
     public void UnlockSkin(int n)
@@ -165,8 +165,8 @@ public class SkinManager : BaseGameManager<SkinManager>
     {
         for (int i = 0; i < skinsCount; i++)
         {
-            // Skips indices 2 and 4 and skinFor3_1Video. Index 12, skinFor3Video, is not skipped.
-            if (!skinsUnlocked[i] && MainManager.GetInstance().GetCoins() >= prices[i] && i != 2 && i != 4 && i != skinFor3_1Video)
+            // Skips the video skins, which are unlocked only by watching videos.
+            if (!skinsUnlocked[i] && MainManager.GetInstance().GetCoins() >= prices[i] && i != 2 && i != 4 && i != skinFor3Video && i != skinFor3_1Video)
             {
                 return true;
             }
@@ -185,7 +185,7 @@ public class SkinManager : BaseGameManager<SkinManager>
         int maxCouldBuy = 0;
         for (int i = 0; i < skinsCount; i++)
         {
-            if (!skinsUnlocked[i] && MainManager.GetInstance().GetCoins() >= prices[i] && i != 2 && i != 4 && i != skinFor3_1Video)
+            if (!skinsUnlocked[i] && MainManager.GetInstance().GetCoins() >= prices[i] && i != 2 && i != 4 && i != skinFor3Video && i != skinFor3_1Video)
             {
                 if (i > maxCouldBuy)
                 {

@@ -405,6 +405,11 @@ public class Watermelon : Level
 		{
 			num3 += seedsOnRadiuses[j];
 		}
+		for (int k = num2; k < num3; k++)
+		{
+			seeds[k].isOnTopRadius = true;
+			seeds[k].UpdateVisual();
+		}
 	}
 
 	private void Update()
@@ -675,7 +680,7 @@ public class Watermelon : Level
 			int bdSeeds = 0;
 			for (int i = 0; i < seeds.Count; i++)
 			{
-				if ((float)i >= summRow && seeds[i].seedType == Seed.SeedType.Bad && seeds[i].seedState == Seed.SeedState.None)
+				if ((float)i >= summRow && seeds[i].seedType == Seed.SeedType.Bad && seeds[i].seedState == Seed.SeedState.Default)
 				{
 					badSeeds.Add(seeds[i]);
 					bdSeeds++;
@@ -704,7 +709,7 @@ public class Watermelon : Level
 			{
 				num2 = num - seeds.Count + i;
 			}
-			if (seeds[num2].seedType == Seed.SeedType.Good && seeds[num2].seedState == Seed.SeedState.None)
+			if (seeds[num2].seedType == Seed.SeedType.Good && seeds[num2].seedState == Seed.SeedState.Default)
 			{
 				return seeds[num2];
 			}

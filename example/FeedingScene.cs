@@ -1,0 +1,7 @@
+// The "Feeding" scene.
+public static partial class Scenes
+{
+    private static void BuildFeeding()
+    {
+    }
+}

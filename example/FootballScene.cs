@@ -1,0 +1,7 @@
+// The "Football" scene.
+public static partial class Scenes
+{
+    private static void BuildFootball()
+    {
+    }
+}
