@@ -141,7 +141,7 @@ public class Driver
         s.WriteLine("scene: " + SceneManager.GetActiveScene().name);
         List<MonoBehaviour> active = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().ToList();
         s.WriteLine("screens: " + string.Join(", ", active.Select(b => b.GetType().Name).Where(ScreenTypes.Contains).Distinct()));
-        foreach (GameObject panel in Host.Objects.Where(g => g.activeInHierarchy && (g.name == "pauseMenu" || g.name == "revive" || g.name == "newSkinScreen" || g.name == "powerupBar")))
+        foreach (GameObject panel in Host.Objects.Where(g => g.activeInHierarchy && (g.name == "pauseMenu" || g.name == "revive" || g.name == "newSkinScreen" || g.name == "powerupBar" || g.name == "tutorial" || g.name == "fog")))
         {
             s.WriteLine("open: " + panel.name);
         }

@@ -1,4 +1,4 @@
-// The level prefabs of Scene1, one or more of each fruit class, with blank art.
+// The level prefabs of Scene1: a plain first level, then each fruit class and the specials, with blank art.
 using System;
 using System.Collections.Generic;
 using Spine.Unity;
@@ -10,12 +10,57 @@ public static partial class Scenes
 
     public static List<Level> Levels() => levels ??= new List<Level>
     {
-        Fruit<Corn>("Corn", typeof(Seed), l => Numbers(l, seeds: 16, bad: 3, tutorial: Gameplay.TutorialType.TT_GoodAndBad)),
+        Fruit<Corn>("Corn", typeof(Seed), l => Numbers(l, seeds: 12, bad: 2)),
+        Fruit<Corn>("CornWorms", typeof(Seed), l => Numbers(l, seeds: 12, bad: 4, tutorial: Gameplay.TutorialType.TT_GoodAndBad)),
         Fruit<Corn>("CornBombs", typeof(Seed), l =>
         {
             Numbers(l, seeds: 20, bad: 2, bombs: 1, tutorial: Gameplay.TutorialType.TT_Bomb);
             Art.Set(l, "laserSeedsAmount", 1);
             Art.Set(l, "colorSeedsAmount", 1);
+        }),
+        Fruit<Almond>("Almond", typeof(AlmondSeed), l => Numbers(l, seeds: 10, bad: 2, bombs: 1, insect: true, tutorial: Gameplay.TutorialType.TT_Worm)),
+        Fruit<Apple>("Apple", typeof(DurianSeed), l =>
+        {
+            Numbers(l, seeds: 12, bad: 2, special: Level.GameplayChangingSeedType.GCST_Fire);
+            Art.Set(l, "period", 2f);
+        }),
+        Fruit<MovingCorn>("MovingCorn", typeof(Seed), l =>
+        {
+            Numbers(l, seeds: 12, bad: 2, special: Level.GameplayChangingSeedType.GCST_Freeze);
+            Art.Set(l, "verticalAmplitude", 0.3f);
+            Art.Set(l, "verticalPeriod", 3f);
+            Art.Set(l, "horizontalAmplitude", 0.2f);
+            Art.Set(l, "horizontalPeriod", 2f);
+        }),
+        Fruit<Garnet>("Garnet", typeof(Seed), l =>
+        {
+            Numbers(l, seeds: 14, bad: 0, special: Level.GameplayChangingSeedType.GCST_Fire);
+            Rings(l, seeds: new List<int> { 14, 10 }, bad: new List<int> { 2, 2 }, bombs: new List<int> { 1, 0 }, lasers: new List<int> { 1, 0 });
+        }),
+        Fruit<Hazelnut>("Hazelnut", typeof(HazelnutSeed), l =>
+        {
+            Numbers(l, seeds: 12, bad: 0);
+            Rings(l, seeds: new List<int> { 12, 8 }, bad: new List<int> { 2, 1 }, bombs: new List<int> { 1, 0 });
+        }),
+        Fruit<Shrink>("Shrink", typeof(Seed), l =>
+        {
+            Numbers(l, seeds: 14, bad: 3, insect: true, special: Level.GameplayChangingSeedType.GCST_UFO);
+            Art.Set(l, "speedMultiplicator", 2f);
+            Art.Set(Art.Get(l, "insectPrefab"), "isGood", true);
+            Art.Set(l, "colorSeedsAmount", 1);
+        }),
+        Fruit<Watermelon>("Watermelon", typeof(Seed), l =>
+        {
+            Numbers(l, seeds: 8, bad: 0, speed: 10f, henSpeed: -10f, fog: true);
+            Rings(l, seeds: new List<int> { 8, 6 }, bad: new List<int> { 2, 1 }, bombs: new List<int> { 0, 1 });
+            Art.Set(l, "angleAmplitude", 45f);
+            Art.Set(l, "goodSeedsColors", new List<Color> { new Color(1f, 0f, 0f, 1f), new Color(1f, 0.3f, 0.3f, 1f) });
+            Art.Set(l, "badSeedsColors", new List<Color> { new Color(0f, 0f, 0f, 1f), new Color(0.2f, 0.2f, 0.2f, 1f) });
+        }, meshSeeds: true),
+        Fruit<Corn>("CornRespawn", typeof(Seed), l =>
+        {
+            Numbers(l, seeds: 10, bad: 2, fog: true);
+            Art.Set(l, "respawnSeeds", true);
         }),
     };
 
@@ -34,6 +79,16 @@ public static partial class Scenes
         Art.Set(l, "hasFog", fog);
         Art.Set(l, "insectPresent", insect);
         Art.Set(l, "gameplayChangingSeedType", special);
+    }
+
+    /// <summary>The per-ring (Garnet, Hazelnut) or per-row (Watermelon) counts, outermost first.</summary>
+    private static void Rings(Level l, List<int> seeds, List<int> bad, List<int> bombs, List<int> lasers = null, List<int> colors = null)
+    {
+        Art.Set(l, "seedsOnRadiuses", seeds);
+        Art.Set(l, "badSeedsOnRadiuses", bad);
+        Art.Set(l, "bombsOnRadiuses", bombs);
+        Art.Set(l, "laserSeedsAmount", lasers ?? seeds.ConvertAll(n => 0));
+        Art.Set(l, "colorSeedsAmount", colors ?? seeds.ConvertAll(n => 0));
     }
 
     /// <summary>A level prefab: a seed holder, a hen holder on its own turning pivot, and the prefabs it spawns.</summary>

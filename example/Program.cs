@@ -38,6 +38,8 @@ public static class Program
                 Console.WriteLine("error: " + (e.InnerException ?? e).Message);
             }
         }
+        // The engine writes the prefs when the application quits.
+        UnityEngine.PlayerPrefs.Save();
         return 0;
     }
 }

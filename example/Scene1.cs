@@ -1,10 +1,12 @@
 // Scene1: Gameplay with its screens, hen, HUD and level prefabs.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 public static partial class Scenes
 {
@@ -21,15 +23,21 @@ public static partial class Scenes
         {
             GameObject icon = new GameObject("LevelIcon", typeof(RectTransform));
             icon.AddComponent<UnityEngine.EventSystems.EventTrigger>();
-            Art.Fill(icon.AddComponent<LevelIcon>());
+            LevelIcon levelIcon = icon.AddComponent<LevelIcon>();
+            Art.Fill(levelIcon);
+            // Stars not earned stay black: the prefab holds only the black ones lit.
+            foreach (string star in new[] { "yellowStar1", "yellowStar2", "yellowStar3" })
+            {
+                ((Image)Art.Get(levelIcon, star)).gameObject.SetActive(false);
+            }
             return icon;
         }).GetComponent<LevelIcon>());
         Skins skins = (Skins)Art.Get(gameplay, "skins");
         Art.Set(skins, "birdHolders", Cards(skins.transform, "bird", g => Art.Add<SkeletonGraphic>(g.transform, "skeleton")));
         Art.Set(skins, "priceHolders", Cards(skins.transform, "price", g =>
         {
-            Art.Add<BoneFollowerGraphic>(g.transform, "follower");
-            Art.Add<Text>(g.transform, "price");
+            // The price label rides on the follower, hidden with it once the bird is unlocked.
+            Art.Add<Text>(Art.Add<BoneFollowerGraphic>(g.transform, "follower").transform, "price");
         }));
         Art.Set(skins, "yellowBacks", Cards(skins.transform, "yellowBack", g => { }));
         Modes modes = (Modes)Art.Get(gameplay, "modes");
@@ -50,6 +58,9 @@ public static partial class Scenes
         Art.Set(steps, "stepEvent", "step");
         Art.Fill(steps);
         Art.Set(steps, "henSpine", Art.Get(hen, "body"));
+        // The lesson and the fire trail show only while the HUD and the hen play them.
+        ((Component)Art.Get(Art.Get(gameplay, "hud"), "tutorial")).gameObject.SetActive(false);
+        ((Component)Art.Get(hen, "trailCamera")).gameObject.SetActive(false);
         foreach (string field in Hidden)
         {
             ((Component)Art.Get(gameplay, field)).gameObject.SetActive(false);
@@ -67,6 +78,52 @@ public static partial class Scenes
         ScreenShotMaker screenShots = canvas.AddComponent<ScreenShotMaker>();
         Art.Set(screenShots, "canvas", canvas.GetComponent<Canvas>());
         Art.Fill(screenShots);
+    }
+
+    /// <summary>Menu lines of the show command: the start screen's birds, the shop's cards, the level map's icons, sound.</summary>
+    private static void ShowMenus(StringWriter s)
+    {
+        StartScreen start = Object.FindObjectOfType<StartScreen>();
+        if (start != null)
+        {
+            s.WriteLine("bird: " + Skeleton(start, "bird", true) + "; bird button: " + Skeleton(start, "birdButton", false) + "; daily bonus: " + Skeleton(start, "dailyBonus", false));
+        }
+        Skins skins = Object.FindObjectOfType<Skins>();
+        if (skins != null)
+        {
+            List<GameObject> birds = (List<GameObject>)Art.Get(skins, "birdHolders");
+            List<GameObject> prices = (List<GameObject>)Art.Get(skins, "priceHolders");
+            s.WriteLine("cards: " + string.Join(", ", Enumerable.Range(0, birds.Count).Select(i =>
+            {
+                SkeletonGraphic bird = birds[i].GetComponentInChildren<SkeletonGraphic>();
+                Text price = prices[i].GetComponentInChildren<Text>();
+                return i + " " + SkinNames[i] + " " + bird.AnimationState.GetCurrent(0)?.Animation.Name
+                    + (bird.transform.localScale.x > 0.65f ? " (big)" : "") + (bird.color.Equals(Color.black) ? " locked " + price?.text : "");
+            })));
+        }
+        LevelScreen levelScreen = Object.FindObjectOfType<LevelScreen>();
+        if (levelScreen != null)
+        {
+            s.WriteLine("icons: " + string.Join(", ", Object.FindObjectsOfType<LevelIcon>().Select((icon, i) => i + 1 + " " + IconState(icon))));
+        }
+        if (Object.FindObjectOfType<GameSettings>() != null)
+        {
+            s.WriteLine("sound volume: " + AudioListener.volume + "; music muted: " + BaseGameManager<MusicManager>.GetInstance().GetComponentsInChildren<AudioSource>(true).All(a => a.mute)
+                + "; banner: " + (IronSource.Agent.bannerShown ? "shown" : "none"));
+        }
+    }
+
+    private static string Skeleton(Component owner, string field, bool skin)
+    {
+        SkeletonGraphic graphic = (SkeletonGraphic)Art.Get(owner, field);
+        return (skin ? graphic.Skeleton.Skin?.Name + " " : "") + graphic.AnimationState.GetCurrent(0)?.Animation.Name;
+    }
+
+    private static string IconState(LevelIcon icon)
+    {
+        bool Lit(string field) => ((Component)Art.Get(icon, field)).gameObject.activeSelf;
+        return Lit("activePicture") ? "active" : Lit("pictureForVideo") ? "video" : Lit("lockedPicture") ? "locked"
+            : "passed " + new string('*', new[] { "yellowStar1", "yellowStar2", "yellowStar3" }.Count(Lit));
     }
 
     private static List<GameObject> Cards(Transform parent, string name, Action<GameObject> fill) =>

@@ -55,6 +55,9 @@ public static partial class Scenes
     /// <summary>Scene-specific lines of the show command.</summary>
     public static void ShowScene(StringWriter s)
     {
+        ShowFootball(s);
+        ShowMenus(s);
+        ShowFeeding(s);
         Gameplay gameplay = BaseSceneManager<Gameplay>.Instance;
         if (gameplay == null)
         {
@@ -69,15 +72,17 @@ public static partial class Scenes
         Hen hen = BaseSceneManager<Hen>.Instance;
         object[] args = { hen.transform.position + hen.correction, 0f };
         Seed under = (Seed)typeof(Gameplay).GetMethod("GetSeedUnderBeak", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(gameplay, args);
+        // A tap pecks the insect instead when it is nearer than the seed.
+        bool insectUnder = level.GetInsect() != null && level.GetInsect().HowIsPointIn((Vector3)args[0]) < (float)args[1];
         s.WriteLine("fruit: " + level.GetType().Name + " (" + level.GetFruitType() + "), good seeds left " + level.SeedsLeft() + "/" + level.GoodSeedsOnStart());
         List<Seed> seeds = level.GetAllSeeds();
         for (int i = 0; i < seeds.Count; i++)
         {
-            s.WriteLine((seeds[i] == under ? " > " : "   ") + i + " " + seeds[i].seedType + " " + seeds[i].seedState + (seeds[i].IsOpened() ? "" : " closed"));
+            s.WriteLine((seeds[i] == under && !insectUnder ? " > " : "   ") + i + " " + seeds[i].seedType + " " + seeds[i].seedState + (seeds[i].IsOpened() ? "" : " closed"));
         }
         if (level.GetInsect() != null)
         {
-            s.WriteLine("insect: " + (level.GetInsect().IsGood() ? "good" : "bad"));
+            s.WriteLine((insectUnder ? " > " : "   ") + "insect: " + (level.GetInsect().IsGood() ? "good" : "bad"));
         }
         Spine.AnimationState body = ((SkeletonAnimation)Art.Get(hen, "body")).AnimationState;
         s.WriteLine("hen: " + string.Join(" / ", new[] { 0, 1 }.Select(t => body.GetCurrent(t)?.Animation.Name).Where(n => n != null))

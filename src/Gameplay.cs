@@ -58,6 +58,7 @@ public class Gameplay : BaseSceneManager<Gameplay>
     private int levelNumber;
     private bool isPlaying;
     private bool isPaused;
+    private bool isTutorialShown;
     private float levelTime;
     private int stars = 3;
     private int wormsEaten;
@@ -114,7 +115,7 @@ public class Gameplay : BaseSceneManager<Gameplay>
 
     private void Update()
     {
-        if (!isPlaying || isPaused)
+        if (!isPlaying || IsPaused())
         {
             return;
         }
@@ -146,7 +147,7 @@ public class Gameplay : BaseSceneManager<Gameplay>
 
     public bool IsPaused()
     {
-        return isPaused;
+        return isPaused || isTutorialShown;
     }
 
     public void Pause()
@@ -282,13 +283,14 @@ public class Gameplay : BaseSceneManager<Gameplay>
     }
 
     /// <summary>
-    /// The game stands paused while the lesson shows, so the tap that closes it does not peck.
+    /// The game stands paused while the lesson shows, so the tap that closes it does not peck;
+    /// a pause menu opened meanwhile keeps it paused after the lesson.
     /// </summary>
     private IEnumerator TutorialCoroutine(TutorialType tutorialType)
     {
-        isPaused = true;
+        isTutorialShown = true;
         yield return hud.ShowTutorialCoroutine(tutorialType);
-        isPaused = false;
+        isTutorialShown = false;
     }
 
     /// <summary>
@@ -343,7 +345,8 @@ public class Gameplay : BaseSceneManager<Gameplay>
     }
 
     /// <summary>
-    /// The uneaten, reachable seed nearest the beak, if any is under it.
+    /// The uneaten, reachable seed nearest the beak, if any is under it. Ring fruits mark the
+    /// ring the hen is on with isOnTopRadius; the rings under it are out of reach.
     /// </summary>
     private Seed GetSeedUnderBeak(Vector3 beak, out float nearest)
     {
@@ -352,7 +355,7 @@ public class Gameplay : BaseSceneManager<Gameplay>
         foreach (Seed seed in currentLevel.GetAllSeeds())
         {
             float distance = seed.HowIsPointIn(beak);
-            if (distance < nearest && seed.seedState != Seed.SeedState.Eaten && seed.seedState != Seed.SeedState.Respawn && currentLevel.IsSeedAccesible(seed))
+            if (distance < nearest && seed.seedState != Seed.SeedState.Eaten && seed.seedState != Seed.SeedState.Respawn && seed.isOnTopRadius && currentLevel.IsSeedAccesible(seed))
             {
                 nearest = distance;
                 target = seed;

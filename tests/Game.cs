@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +16,15 @@ public sealed class Game : IDisposable
 
     public Game()
     {
+        // A new process: the scripts' static flags and store handles start empty again.
+        foreach (FieldInfo f in typeof(Gameplay).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)))
+        {
+            if (!f.IsInitOnly && !f.IsLiteral && (f.FieldType == typeof(bool) || f.FieldType.IsEnum || f.FieldType.IsInterface))
+            {
+                f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+            }
+        }
         Driver = Driver.Start(DataPath, Output);
     }
 
