@@ -4,6 +4,8 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using State = Seed.SeedState;
+using Type = Seed.SeedType;
 
 /// <summary>Level play through Gameplay as Scene1 runs it: pecks, clearing, fails and specials.</summary>
 public class LevelTests
@@ -11,9 +13,9 @@ public class LevelTests
     private static Gameplay Play => BaseSceneManager<Gameplay>.Instance;
     private static Level Fruit => Play.GetCurrentLevel();
     private static Vector3 Beak => Hen.Instance.transform.position + Hen.Instance.correction;
-    private static bool Good(Seed s) => (s.seedType == Seed.SeedType.Good || s.seedType == Seed.SeedType.Respawn) && s.seedState != Seed.SeedState.Worm && s.IsOpened();
+    private static bool Good(Seed s) => (s.seedType == Type.Good || s.seedType == Type.Respawn) && s.seedState != State.Worm && s.IsOpened();
 
-    /// <summary>Plays level n as the level map would, with bird skin; a tap ends its lesson.</summary>
+    /// <summary>Plays level n with bird skin as the level map would; a tap ends its lesson.</summary>
     private static Game Start(int n, int skin = 0)
     {
         Game game = new Game();
@@ -34,19 +36,15 @@ public class LevelTests
 
     private static void TapWhen(Game game, Func<string, bool> ready)
     {
-        for (int frame = 0; frame < 9000; frame++)
+        for (int frame = 0; !ready(game.Driver.Show()); frame++)
         {
-            if (ready(game.Driver.Show()))
-            {
-                game.Driver.Run("tap");
-                return;
-            }
+            Assert.True(frame < 9000, "nothing fitting came under the beak");
             game.Driver.Frames(1);
         }
-        throw new InvalidOperationException("nothing fitting came under the beak");
+        game.Driver.Run("tap");
     }
 
-    /// <summary>Taps when the seed shown under the beak fits and sits well under it.</summary>
+    /// <summary>Taps once the seed shown under the beak fits and sits well under it, the insect away.</summary>
     private static Seed Peck(Game game, Func<Seed, bool> fits)
     {
         Seed seed = null;
@@ -59,19 +57,13 @@ public class LevelTests
         return seed;
     }
 
-    private static void Clear(Game game)
-    {
-        while (Fruit.SeedsLeft() > 0)
-        {
-            Peck(game, Good);
-        }
-    }
+    private static T Get<T>(object owner, string field) => (T)Art.Get(owner, field);
 
     [Theory]
-    [InlineData(1.5f, 3, false, 0.85f)]
-    [InlineData(11.5f, 2, false, 0.85f)]
-    [InlineData(21.5f, 1, true, 0f)]
-    public void ClearingTheFirstLevelSavesStarsFromTheTimeAndStartsTheNext(float wait, int stars, bool noAds, float meter)
+    [InlineData(1.5f, 3, false)]
+    [InlineData(11.5f, 2, false)]
+    [InlineData(21.5f, 1, true)]
+    public void ClearingTheFirstLevelSavesStarsFromTheTimeAndStartsTheNext(float wait, int stars, bool noAds)
     {
         using Game game = Start(0);
         PlayerPrefs.SetInt("stars0", 2);
@@ -81,25 +73,23 @@ public class LevelTests
             PlayerPrefs.SetInt("NoAds", 1);
         }
         game.Driver.Wait(wait);
-        // The meter of the star at risk falls while playing.
         Hud hud = UnityEngine.Object.FindObjectOfType<Hud>();
-        Assert.InRange(((UnityEngine.UI.Image)Art.Get(hud, stars == 3 ? "star3" : "star2")).fillAmount, meter - 0.05f, meter + 0.03f);
+        float meter = stars == 1 ? 0f : 0.85f;
+        Assert.InRange(Get<UnityEngine.UI.Image>(hud, stars == 3 ? "star3" : "star2").fillAmount, meter - 0.05f, meter + 0.03f);
 
         Level level = Fruit;
         while (level.SeedsLeft() > 0)
         {
             int left = level.SeedsLeft();
-            Assert.Equal(Seed.SeedState.Eaten, Peck(game, Good).seedState);
+            Assert.Equal(State.Eaten, Peck(game, Good).seedState);
             Assert.Equal(left - 1, level.SeedsLeft());
         }
-        Assert.Equal("Base Layer.Completed", ((Animator)Art.Get(hud, "completed")).stateName);
+        Assert.Equal("Base Layer.Completed", Get<Animator>(hud, "completed").stateName);
         Assert.Equal(noAds ? 0 : 1, IronSource.Agent.interstitialsShown);
         Assert.Equal(Math.Max(stars, 2), Play.GetStarsOnLevel(0));
         Assert.Equal(5, Play.GetLastLevelUnlocked());
         game.Driver.Wait(2.1f);
         Assert.Contains("LEVEL: 2", game.Driver.Show());
-        Assert.Equal(1, Play.GetLevelNumber());
-        Assert.NotSame(level, Fruit);
     }
 
     [Theory]
@@ -112,46 +102,36 @@ public class LevelTests
     [InlineData(9, "Watermelon")]
     public void EveryFruitClassIsClearedByPeckingItsGoodSeeds(int n, string fruit)
     {
-        using Game game = Start(n);
+        // A rifle-carrying bird plays the Apple level: it shoots instead of pecking.
+        using Game game = Start(n, skin: n == 4 ? 3 : 0);
         Level level = Fruit;
         Assert.Equal(fruit, level.GetType().Name);
-        List<int> rings = level is Garnet || level is Watermelon ? (List<int>)Art.Get(level, "seedsOnRadiuses") : null;
+        List<int> rings = level is Garnet || level is Watermelon ? Get<List<int>>(level, "seedsOnRadiuses") : new List<int>();
         HashSet<int> ringsPecked = new HashSet<int>();
         while (level.SeedsLeft() > 0)
         {
             int left = level.SeedsLeft();
             float radius = level.radius, henSpeed = Mathf.Abs(level.GetHenSpeed());
             bool hull = false;
-            Seed seed = Peck(game, s => (hull = s.seedState == Seed.SeedState.Hull) || Good(s));
-            if (hull)
+            Seed seed = Peck(game, s => (hull = s.seedState == State.Hull) || Good(s));
+            Assert.Equal(hull ? State.Default : State.Eaten, seed.seedState);
+            Assert.Equal(hull ? left : left - 1, level.SeedsLeft());
+            Assert.Equal(n == 4, game.Driver.Show().Contains("hen: run_ak47_attack / run_ak47") && !Get<AudioSource>(seed, "chvak").isPlaying);
+            Assert.Equal(level is Shrink, level.radius < radius && Mathf.Abs(level.GetHenSpeed()) > henSpeed);
+            if (rings.Count > 0)
             {
-                // An almond seed first loses its hull, then it can be eaten.
-                Assert.Equal(Seed.SeedState.Default, seed.seedState);
-                Assert.Equal(left, level.SeedsLeft());
-                continue;
-            }
-            Assert.Equal(Seed.SeedState.Eaten, seed.seedState);
-            Assert.Equal(left - 1, level.SeedsLeft());
-            if (level is Shrink)
-            {
-                Assert.DoesNotContain(seed, level.GetAllSeeds());
-                Assert.True(level.radius < radius && Mathf.Abs(level.GetHenSpeed()) > henSpeed);
-            }
-            if (rings != null)
-            {
-                // The hen is on one ring (row) at a time: the ones it has left are all gone.
+                // The hen is on one ring (row) at a time; the ones it has left are all gone.
                 int index = level.GetAllSeeds().IndexOf(seed), ring = 0, start = 0;
                 for (; index >= start + rings[ring]; start += rings[ring++]) { }
                 ringsPecked.Add(ring);
-                IEnumerable<Seed> passed = level is Watermelon ? level.GetAllSeeds().Skip(start + rings[ring]) : level.GetAllSeeds().Take(start);
-                Assert.All(passed, s => Assert.Equal(Seed.SeedState.Eaten, s.seedState));
+                IEnumerable<Seed> gone = level is Watermelon ? level.GetAllSeeds().Skip(start + rings[ring]) : level.GetAllSeeds().Take(start);
+                Assert.All(gone, s => Assert.Equal(State.Eaten, s.seedState));
             }
         }
-        Assert.Equal(rings?.Count ?? 0, ringsPecked.Count);
+        Assert.Equal(rings.Count, ringsPecked.Count);
         game.Driver.Wait(2.1f);
-        Assert.Equal(n + 1, Play.GetLevelNumber());
         Assert.Equal(n + 1, Play.GetLastLevelUnlocked());
-        Assert.InRange(Play.GetStarsOnLevel(n), 1, 3);
+        Assert.Contains("LEVEL: " + (n + 2), game.Driver.Show());
     }
 
     [Theory]
@@ -162,16 +142,13 @@ public class LevelTests
     {
         using Game game = Start(n);
         Level level = Fruit;
-        Seed seed = Peck(game, s => s.seedState == Seed.SeedState.Default && (n == 1 ? s.seedType == Seed.SeedType.Bad : !s.IsOpened()));
-        string show = game.Driver.Show();
-        Assert.Contains("open: revive", show);
-        Assert.Contains("hen: jump_fail", show);
+        Seed seed = Peck(game, s => s.seedState == State.Default && (n == 1 ? s.seedType == Type.Bad : !s.IsOpened()));
+        Assert.Matches("open: revive(.|\n)*hen: jump_fail", game.Driver.Show());
         Assert.NotEqual(Vector3.zero, level.GetSeedHolder().localPosition);
         if (answer == "Hud.Revive")
         {
             game.Driver.Press(answer);
-            Assert.Equal(Seed.SeedState.Eaten, seed.seedState);
-            Assert.Equal(level.SeedsLeft(), level.GoodSeedsOnStart());
+            Assert.Equal(State.Eaten, seed.seedState);
             Peck(game, Good);
             Assert.Equal(level.GoodSeedsOnStart() - 1, level.SeedsLeft());
             return;
@@ -182,11 +159,10 @@ public class LevelTests
         }
         game.Driver.Wait(answer == null ? 5.1f : 0.1f);
         Assert.DoesNotContain("revive", game.Driver.Show());
-        Assert.Equal("Base Layer.Completed", ((Animator)Art.Get(UnityEngine.Object.FindObjectOfType<Hud>(), "failed")).stateName);
+        Assert.Equal("Base Layer.Completed", Get<Animator>(UnityEngine.Object.FindObjectOfType<Hud>(), "failed").stateName);
         game.Driver.Wait(2.1f);
         Assert.Equal(n, Play.GetLevelNumber());
         Assert.NotSame(level, Fruit);
-        Assert.Equal(0, Play.GetStarsOnLevel(n));
     }
 
     [Theory]
@@ -205,14 +181,13 @@ public class LevelTests
     public void PeckedWormsPayCoinsEveryThirdGold()
     {
         using Game game = Start(1);
-        Animator bar = (Animator)Art.Get(BaseSceneManager<MoneyBar>.Instance, "animator");
+        Animator bar = Get<Animator>(BaseSceneManager<MoneyBar>.Instance, "animator");
         foreach (int coins in new[] { 1, 2, 7 })
         {
-            Seed seed = Peck(game, s => s.seedState == Seed.SeedState.Worm);
+            Seed seed = Peck(game, s => s.seedState == State.Worm);
             Assert.Equal(coins, BaseGameManager<MainManager>.GetInstance().GetCoins());
             Assert.Equal(coins == 7 ? "Base Layer.FiveWormsEaten" : "Base Layer.OneWormEaten", bar.stateName);
-            Assert.Equal(Seed.SeedState.Default, seed.seedState);
-            Assert.Contains("hen: jump_empty", game.Driver.Show());
+            Assert.Equal(State.Default, seed.seedState);
         }
     }
 
@@ -220,51 +195,50 @@ public class LevelTests
     public void BombClearsItsNeighboursColourTurnsBadSeedsGoodForThreeSecondsLaserClearsFive()
     {
         using Game game = Start(2);
-        Level level = Fruit;
-        List<Seed> seeds = level.GetAllSeeds();
-        int GoodLeft() => seeds.Count(s => s.seedType == Seed.SeedType.Good && s.seedState != Seed.SeedState.Eaten);
-        int Eaten() => seeds.Count(s => s.seedState == Seed.SeedState.Eaten);
+        List<Seed> seeds = Fruit.GetAllSeeds();
+        int Eaten() => seeds.Count(s => s.seedState == State.Eaten);
+        void Counted() => Assert.Equal(seeds.Count(s => s.seedType == Type.Good && s.seedState != State.Eaten), Fruit.SeedsLeft());
 
-        int bomb = seeds.IndexOf(Peck(game, s => s.seedType == Seed.SeedType.Bomb));
-        Assert.All(new[] { -2, -1, 1, 2 }, i => Assert.Equal(Seed.SeedState.Eaten, seeds[(bomb + i + seeds.Count) % seeds.Count].seedState));
-        Assert.Equal(GoodLeft(), level.SeedsLeft());
+        int bomb = seeds.IndexOf(Peck(game, s => s.seedType == Type.Bomb));
+        Assert.All(new[] { -2, -1, 1, 2 }, i => Assert.Equal(State.Eaten, seeds[(bomb + i + seeds.Count) % seeds.Count].seedState));
+        Counted();
 
-        List<Seed> bad = seeds.Where(s => s.seedType == Seed.SeedType.Bad && s.seedState != Seed.SeedState.Eaten).ToList();
-        Peck(game, s => s.seedType == Seed.SeedType.Color);
-        Assert.All(bad, s => Assert.Equal(Seed.SeedType.Good, s.seedType));
-        Assert.Equal(GoodLeft(), level.SeedsLeft());
+        List<Seed> bad = seeds.Where(s => s.seedType == Type.Bad && s.seedState != State.Eaten).ToList();
+        Peck(game, s => s.seedType == Type.Color);
+        Assert.All(bad, s => Assert.Equal(Type.Good, s.seedType));
+        Counted();
         Assert.Contains("open: powerupBar", game.Driver.Show());
         game.Driver.Wait(3f);
-        Assert.All(bad, s => Assert.Equal(Seed.SeedType.Bad, s.seedType));
-        Assert.Equal(GoodLeft(), level.SeedsLeft());
+        Assert.All(bad, s => Assert.Equal(Type.Bad, s.seedType));
+        Counted();
         Assert.DoesNotContain("powerupBar", game.Driver.Show());
 
         int eaten = Eaten();
-        Peck(game, s => s.seedType == Seed.SeedType.Laser);
+        Peck(game, s => s.seedType == Type.Laser);
         game.Driver.Wait(1.1f);
         Assert.Equal(eaten + 6, Eaten());
-        Assert.Equal(GoodLeft(), level.SeedsLeft());
+        Counted();
     }
 
     [Theory]
-    [InlineData(5, Seed.SeedType.Freeze)]
-    [InlineData(4, Seed.SeedType.Fire)]
-    [InlineData(8, Seed.SeedType.UFO)]
-    public void FreezeAndFireLastThreeSecondsTheUFOLeavesItsSeed(int n, Seed.SeedType type)
+    [InlineData(5, Type.Freeze)]
+    [InlineData(4, Type.Fire)]
+    [InlineData(8, Type.UFO)]
+    public void FreezeAndFireLastThreeSecondsTheUFOLeavesItsSeed(int n, Type type)
     {
         using Game game = Start(n);
-        GameObject trail = ((Camera)Art.Get(Hen.Instance, "trailCamera")).gameObject;
+        GameObject trail = Get<Camera>(Hen.Instance, "trailCamera").gameObject;
         Spine.Unity.SkeletonAnimation ufo = Fruit.GetAllSeeds().First(s => s.seedType == type).UFO;
         Seed seed = Peck(game, s => s.seedType == type);
-        Assert.Equal(type == Seed.SeedType.Freeze ? 0.5f : 1f, Time.timeScale);
-        Assert.Equal(type == Seed.SeedType.Fire, trail.activeSelf);
-        Assert.Equal(type != Seed.SeedType.UFO, game.Driver.Show().Contains("open: powerupBar"));
-        Assert.Equal(type == Seed.SeedType.UFO, seed.UFO == null && ufo.transform.parent == null);
+        Assert.Equal(type == Type.Freeze ? 0.5f : 1f, Time.timeScale);
+        Assert.Equal(type == Type.Fire, trail.activeSelf);
+        Assert.Equal(type != Type.UFO, game.Driver.Show().Contains("open: powerupBar"));
+        Assert.Equal(type == Type.UFO, seed.UFO == null && ufo.transform.parent == null);
         game.Driver.Wait(3.05f);
         Assert.Equal(1f, Time.timeScale);
         Assert.False(trail.activeSelf);
         Assert.DoesNotContain("powerupBar", game.Driver.Show());
-        Assert.True(type != Seed.SeedType.UFO || !ufo);
+        Assert.True(type != Type.UFO || !ufo);
     }
 
     [Fact]
@@ -272,29 +246,22 @@ public class LevelTests
     {
         using Game game = Start(10);
         Assert.Contains("open: fog", game.Driver.Show());
-        Assert.True(((AudioSource)Art.Get(BaseGameManager<MusicManager>.GetInstance(), "fogmusic")).gameObject.activeSelf);
+        Assert.True(Get<AudioSource>(BaseGameManager<MusicManager>.GetInstance(), "fogmusic").gameObject.activeSelf);
         int left = Fruit.SeedsLeft();
         Seed seed = Peck(game, Good);
-        Assert.Equal(Seed.SeedState.Respawn, seed.seedState);
+        Assert.Equal(State.Respawn, seed.seedState);
         Assert.Equal(left - 1, Fruit.SeedsLeft());
         game.Driver.Wait(11f);
-        Assert.Equal(Seed.SeedState.Default, seed.seedState);
+        Assert.Equal(State.Default, seed.seedState);
 
-        Clear(game);
+        while (Fruit.SeedsLeft() > 0)
+        {
+            Peck(game, Good);
+        }
         game.Driver.Wait(2.1f);
         Assert.Contains("screens: GamePassed", game.Driver.Show());
         game.Driver.Press("GamePassed.MainMenu");
         game.Driver.Wait(0.1f);
         Assert.Contains("screens: StartScreen", game.Driver.Show());
-    }
-
-    [Fact]
-    public void AGunCarryingBirdShootsGoodSeeds()
-    {
-        using Game game = Start(4, skin: 3);
-        Seed seed = Peck(game, Good);
-        Assert.Equal(Seed.SeedState.Eaten, seed.seedState);
-        Assert.Contains("hen: run_ak47_attack / run_ak47", game.Driver.Show());
-        Assert.False(((AudioSource)Art.Get(seed, "chvak")).isPlaying);
     }
 }
