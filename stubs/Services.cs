@@ -26,16 +26,6 @@ public enum IronSourceBannerPosition
 
 public class IronSourcePlacement
 {
-    public IronSourcePlacement(string placementName, string rewardName, int rewardAmount)
-    {
-        this.placementName = placementName;
-        this.rewardName = rewardName;
-        this.rewardAmount = rewardAmount;
-    }
-
-    public readonly string placementName;
-    public readonly string rewardName;
-    public readonly int rewardAmount;
 }
 
 public static class IronSourceEvents
@@ -133,7 +123,7 @@ public class IronSource
     public void showRewardedVideo()
     {
         Debug.Log("Rewarded video shown");
-        IronSourceEvents.RewardedVideoShown(new IronSourcePlacement("DefaultRewardedVideo", "Virtual Item", 1));
+        IronSourceEvents.RewardedVideoShown(new IronSourcePlacement());
     }
 
     public void validateIntegration()

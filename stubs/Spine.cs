@@ -330,15 +330,12 @@ namespace Spine.Unity
 
     public class SkeletonAnimation : SkeletonRenderer
     {
-        [SerializeField]
-        private string animationName;
-        public bool loop;
         public float timeScale = 1f;
         private AnimationState state;
 
         public AnimationState AnimationState { get { Initialize(false); return state; } }
 
-        /// <summary>The animation on track 0; setting it starts that animation with loop.</summary>
+        /// <summary>The animation on track 0.</summary>
         public string AnimationName
         {
             get
@@ -346,24 +343,15 @@ namespace Spine.Unity
                 TrackEntry entry = AnimationState.GetCurrent(0);
                 return entry == null ? null : entry.Animation.Name;
             }
-            set
-            {
-                animationName = value;
-                AnimationState.SetAnimation(0, value, loop);
-            }
         }
 
-        /// <summary>Builds the skeleton and the state, which starts the serialized animation.</summary>
+        /// <summary>Builds the skeleton and the state.</summary>
         public override void Initialize(bool overwrite)
         {
             base.Initialize(overwrite);
             if (state == null || overwrite)
             {
                 state = new AnimationState();
-                if (!string.IsNullOrEmpty(animationName))
-                {
-                    state.SetAnimation(0, animationName, loop);
-                }
             }
         }
 
@@ -382,8 +370,6 @@ namespace Spine.Unity
     /// <summary>The UI version of SkeletonAnimation.</summary>
     public class SkeletonGraphic : MonoBehaviour
     {
-        public string startingAnimation;
-        public bool startingLoop;
         public float timeScale = 1f;
         public Color color = Color.white;
         private readonly SkeletonDataAsset skeletonDataAsset = new SkeletonDataAsset();
@@ -409,10 +395,6 @@ namespace Spine.Unity
             {
                 skeleton = new Skeleton(new SkeletonData());
                 state = new AnimationState();
-                if (!string.IsNullOrEmpty(startingAnimation))
-                {
-                    state.SetAnimation(0, startingAnimation, startingLoop);
-                }
             }
         }
 

@@ -51,25 +51,16 @@ namespace UnityEngine
         }
     }
 
-    public struct Bounds
-    {
-        public Vector3 center, size;
-
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-    }
-
     public class Mesh : Object
     {
         internal MeshFilter owner;
         private Vector3[] vertexArray = new Vector3[0];
-        public Bounds bounds { get; private set; }
 
         public Mesh() { }
         internal Mesh(Mesh source)
         {
             name = source.name + " Instance";
             vertexArray = source.vertices;
-            bounds = source.bounds;
         }
 
         /// <summary>Reading gives a copy; write the array back to change the mesh.</summary>
@@ -79,15 +70,9 @@ namespace UnityEngine
             set => vertexArray = (Vector3[])value.Clone();
         }
 
+        /// <summary>Nothing is culled here, so no bounds are kept.</summary>
         public void RecalculateBounds()
         {
-            Vector3 min = vertexArray.Length > 0 ? vertexArray[0] : Vector3.zero, max = min;
-            foreach (Vector3 v in vertexArray)
-            {
-                min = new Vector3(Math.Min(min.x, v.x), Math.Min(min.y, v.y), Math.Min(min.z, v.z));
-                max = new Vector3(Math.Max(max.x, v.x), Math.Max(max.y, v.y), Math.Max(max.z, v.z));
-            }
-            bounds = new Bounds((min + max) * 0.5f, max - min);
         }
     }
 

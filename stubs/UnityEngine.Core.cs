@@ -37,7 +37,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => Engine.Clone(original, parent, true, position, rotation);
 
         public static void Destroy(Object obj) => Engine.Destroy(obj);
-        public static void Destroy(Object obj, float delay) => Engine.DestroyLater(obj, delay);
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -105,7 +104,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
-        public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
@@ -131,7 +129,6 @@ namespace UnityEngine
         internal override void SetName(string value) => gameObject.name = value;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
@@ -198,7 +195,7 @@ namespace UnityEngine
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentField;
         internal readonly List<Transform> children = new List<Transform>();
@@ -208,9 +205,6 @@ namespace UnityEngine
 
         public Transform parent { get => parentField; set => SetParent(value, true); }
         public Transform root => parentField == null ? this : parentField.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
         public void SetParent(Transform newParent, bool worldPositionStays)
@@ -259,7 +253,6 @@ namespace UnityEngine
         }
 
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => parentField == null ? localScale : Vector3.Scale(parentField.lossyScale, localScale);
         public Vector3 up => rotation * Vector3.up;
         public Vector3 right => rotation * Vector3.right;
@@ -391,7 +384,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1f;
     }
@@ -415,7 +407,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => !now.Contains(Mouse(button)) && before.Contains(Mouse(button));
         public static bool GetKey(KeyCode key) => now.Contains((int)key);
         public static bool GetKeyDown(KeyCode key) => now.Contains((int)key) && !before.Contains((int)key);
-        public static bool GetKeyUp(KeyCode key) => !now.Contains((int)key) && before.Contains((int)key);
 
         public static void SetMouseButton(int button, bool down) => Set(Mouse(button), down);
         public static void SetKey(KeyCode key, bool down) => Set((int)key, down);
@@ -469,7 +460,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Host.Log(message?.ToString());
-        public static void LogWarning(object message) => Host.Log("Warning: " + message);
         public static void LogError(object message)
         {
             Host.Errors.Add(message?.ToString());
@@ -508,12 +498,6 @@ namespace UnityEngine
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue;
         public static void SetInt(string key, int value) => Values[key] = value.ToString(CultureInfo.InvariantCulture);
-        public static float GetFloat(string key, float defaultValue = 0f) =>
-            Values.TryGetValue(key, out string v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
-        public static void SetFloat(string key, float value) => Values[key] = value.ToString(CultureInfo.InvariantCulture);
-        public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out string v) ? v : defaultValue;
-        public static void SetString(string key, string value) => Values[key] = value;
-        public static void DeleteKey(string key) => Values.Remove(key);
         public static void DeleteAll() => Values.Clear();
         public static IReadOnlyDictionary<string, string> All => Values;
 
@@ -527,7 +511,6 @@ namespace UnityEngine
     public static class Resources
     {
         public static Object Load(string path) => Host.prefabs.TryGetValue(path, out GameObject prefab) ? prefab : null;
-        public static T Load<T>(string path) where T : Object => Load(path) as T;
     }
 
     /// <summary>The host's side of the engine: scenes, prefabs, the frame loop and the data folder.</summary>
@@ -603,7 +586,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        private static readonly List<(Object target, float time)> destroyQueue = new List<(Object, float)>();
+        private static readonly List<Object> destroyQueue = new List<Object>();
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         private static int suspended;
         private static bool inFrame;
@@ -761,19 +744,13 @@ namespace UnityEngine
                 }
             }
             RunCoroutines(false);
-            foreach (MonoBehaviour mb in current)
-            {
-                if (mb.started && !mb.destroyed && mb.isActiveAndEnabled && !mb.gameObject.IsAsset)
-                {
-                    Call(mb, "LateUpdate");
-                }
-            }
             RunCoroutines(true);
 
-            foreach (var item in destroyQueue.Where(d => d.time <= Time.time).ToList())
+            while (destroyQueue.Count > 0)
             {
-                destroyQueue.Remove(item);
-                DestroyNow(item.target);
+                Object target = destroyQueue[0];
+                destroyQueue.RemoveAt(0);
+                DestroyNow(target);
             }
             behaviours.RemoveAll(b => b.destroyed);
             objects.RemoveAll(g => g.destroyed);
@@ -821,15 +798,13 @@ namespace UnityEngine
         {
             if (inFrame)
             {
-                destroyQueue.Add((target, Time.time));
+                destroyQueue.Add(target);
             }
             else
             {
                 DestroyNow(target);
             }
         }
-
-        internal static void DestroyLater(Object target, float delay) => destroyQueue.Add((target, Time.time + delay));
 
         internal static void DestroyNow(Object target)
         {
@@ -846,10 +821,6 @@ namespace UnityEngine
                     Sync(g);
                     foreach (Component c in g.components)
                     {
-                        if (c is MonoBehaviour mb && mb.awoken)
-                        {
-                            Call(mb, "OnDestroy");
-                        }
                         c.destroyed = true;
                     }
                     g.destroyed = true;
