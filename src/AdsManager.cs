@@ -95,8 +95,10 @@ public class AdsManager : BaseGameManager<AdsManager>, IStoreListener
 
     public void ShowInterstitial()
     {
-        if (!PlayerPrefs.HasKey("NoAds") && IronSource.Agent.isInterstitialReady())
+        interstitialCounter++;
+        if (interstitialCounter >= 3 && !PlayerPrefs.HasKey("NoAds") && IronSource.Agent.isInterstitialReady())
         {
+            interstitialCounter = 0;
             IronSource.Agent.showInterstitial();
         }
     }

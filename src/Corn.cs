@@ -283,7 +283,8 @@ public class Corn : Level
     }
 
     /// <summary>
-    /// After 2 s, one random untouched bad seed lets its worm out every 5 s, until none is left.
+    /// After 2 s, one random untouched bad seed out of its hull lets its worm out every 5 s, waiting
+    /// while none is out.
     /// </summary>
     private IEnumerator WormCoroutine()
     {
@@ -293,7 +294,8 @@ public class Corn : Level
             List<Seed> bads = seeds.FindAll(s => s.seedType == Seed.SeedType.Bad && s.seedState == Seed.SeedState.Default);
             if (bads.Count == 0)
             {
-                yield break;
+                yield return null;
+                continue;
             }
             bads[Random.Range(0, bads.Count)].WormGetOut();
             yield return new WaitForSeconds(5f);

@@ -270,6 +270,7 @@ public class Gameplay : BaseSceneManager<Gameplay>
         BaseGameManager<MusicManager>.GetInstance().LevelStarted();
         hud.SetTapVisible(true);
         levelTime = 0.0f;
+        colorSwitchActive = colorSwitchShown = false;
         isPlaying = true;
         if (feeding == null)
         {

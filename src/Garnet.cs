@@ -202,8 +202,8 @@ public class Garnet : Level
             }
             
             iter = 0;
-            // Bad seeds already include the neighbours of bombs and lasers, so the random fill
-            // only tops the count up to badSeedsOnRadiuses[i].
+            // Bad seeds already include the neighbours of the gameplay-changing seed, bombs and
+            // lasers, so the random fill only tops the count up to badSeedsOnRadiuses[i].
             while (badSeedsIndexes.Count < badSeedsOnRadiuses[i] && iter < 100)
             {
                 iter++;

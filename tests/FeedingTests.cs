@@ -19,9 +19,9 @@ public class FeedingTests
         return game;
     }
 
-    /// <summary>Pecks hulls and worms under the beak (when no insect is) until an open good seed, or a
-    /// bad one when bad is set, is under it, and pecks that. True when a good seed was eaten.</summary>
-    private static bool Peck(Driver driver, bool bad)
+    /// <summary>Pecks hulls and worms under the beak (when no insect is) until an open seed of the given
+    /// types is under it, and pecks that. True when a good seed was eaten.</summary>
+    private static bool Peck(Driver driver, string types)
     {
         for (int i = 0; i < 3000; i++)
         {
@@ -30,7 +30,7 @@ public class FeedingTests
             Hen hen = BaseSceneManager<Hen>.Instance;
             bool good = Regex.IsMatch(under, @" (Good|Respawn) Default$");
             bool free = insect == null || insect.HowIsPointIn(hen.transform.position + hen.correction) >= 1f;
-            if (free && (bad ? under.EndsWith(" Bad Default") : good))
+            if (free && Regex.IsMatch(under, " (" + types + ") Default$"))
             {
                 driver.Tap(Screen.width / 2f, Screen.height / 2f);
                 return good;
@@ -57,11 +57,27 @@ public class FeedingTests
         while (score < 10 || d.Show().Contains("background: feedingBackground0"))
         {
             Assert.DoesNotContain("FinalScreenInfinite", Line(d.Show(), "screens:"));
-            score += Peck(d, false) ? 1 : 0;
+            score += Peck(d, "Good|Respawn") ? 1 : 0;
         }
         d.Wait(0.5f);
         Assert.Contains("text score: " + score, d.Show());
-        Peck(d, true);
+        // A fruit cleared at once after its colour seed leaves the next fruit's colour seed working.
+        for (int switches = 0; switches < 2;)
+        {
+            Level fruit = BaseSceneManager<Gameplay>.Instance.GetCurrentLevel();
+            if (fruit.SeedsLeft() > 0 && fruit.GetAllSeeds().Any(s => s.seedType == Seed.SeedType.Color))
+            {
+                Peck(d, "Color");
+                Assert.Contains("open: powerupBar", d.Show());
+                switches++;
+            }
+            while (fruit.SeedsLeft() > 0)
+            {
+                fruit.GoodSeedEaten();
+            }
+            d.Wait(1.6f);
+        }
+        Peck(d, "Bad");
         d.Wait(1.5f);
 
         string show = d.Show();
@@ -71,11 +87,10 @@ public class FeedingTests
         Assert.Matches(@"^birds: \w+ small_dance[12](, \w+ small_dance[12])?$", Line(show, "birds:"));
         Assert.Equal(score, PlayerPrefs.GetInt("feedingScore"));
         Assert.False(PlayerPrefs.HasKey("levelNumber") || PlayerPrefs.HasKey("stars0") || PlayerPrefs.HasKey("lastLevelUnlocked"));
-        Assert.Contains("Interstitial ad shown", game.Output.ToString());
 
         d.Run("press FinalScreenInfinite.Restart");
         d.Wait(1);
-        Peck(d, true);
+        Peck(d, "Bad");
         d.Wait(1.5f);
         show = d.Show();
         Assert.Contains("text header: BEST: " + score, show);
@@ -112,7 +127,7 @@ public class FeedingTests
     public void FinalScreenSharesThePhotoAndOpensTheShop()
     {
         using Game game = StartFeeding();
-        Peck(game.Driver, true);
+        Peck(game.Driver, "Bad");
         game.Driver.Wait(1.5f);
 
         game.Driver.Run("press FinalScreenInfinite.SharePhoto");

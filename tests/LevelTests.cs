@@ -23,6 +23,12 @@ public class LevelTests
         Play.SetLevelNumber(n);
         game.Driver.Press("StartScreen.CloseUpdate");
         game.Driver.Press("StartScreen.Play");
+        CloseLesson(game);
+        return game;
+    }
+
+    private static void CloseLesson(Game game)
+    {
         game.Driver.Wait(0.6f);
         if (Play.IsPaused())
         {
@@ -31,7 +37,6 @@ public class LevelTests
             game.Driver.Wait(0.6f);
         }
         Assert.DoesNotContain("tutorial", game.Driver.Show());
-        return game;
     }
 
     private static void TapWhen(Game game, Func<string, bool> ready)
@@ -85,11 +90,21 @@ public class LevelTests
             Assert.Equal(left - 1, level.SeedsLeft());
         }
         Assert.Equal("Base Layer.Completed", Get<Animator>(hud, "completed").stateName);
-        Assert.Equal(noAds ? 0 : 1, IronSource.Agent.interstitialsShown);
         Assert.Equal(Math.Max(stars, 2), Play.GetStarsOnLevel(0));
         Assert.Equal(5, Play.GetLastLevelUnlocked());
         game.Driver.Wait(2.1f);
         Assert.Contains("LEVEL: 2", game.Driver.Show());
+
+        // The interstitial waits for every third level end: two fails on the next level make three.
+        Assert.Equal(0, IronSource.Agent.interstitialsShown);
+        for (int i = 0; i < 2; i++)
+        {
+            CloseLesson(game);
+            Peck(game, s => s.seedType == Type.Bad && s.seedState == State.Default);
+            game.Driver.Press("Hud.SkipRevive");
+            game.Driver.Wait(2.1f);
+        }
+        Assert.Equal(noAds ? 0 : 1, IronSource.Agent.interstitialsShown);
     }
 
     [Theory]
@@ -178,17 +193,29 @@ public class LevelTests
     }
 
     [Fact]
-    public void PeckedWormsPayCoinsEveryThirdGold()
+    public void PeckedWormsPayCoinsEveryThirdGoldAndComeOutOfOpenedHulls()
     {
-        using Game game = Start(1);
-        Animator bar = Get<Animator>(BaseSceneManager<MoneyBar>.Instance, "animator");
-        foreach (int coins in new[] { 1, 2, 7 })
+        using (Game game = Start(1))
         {
-            Seed seed = Peck(game, s => s.seedState == State.Worm);
-            Assert.Equal(coins, BaseGameManager<MainManager>.GetInstance().GetCoins());
-            Assert.Equal(coins == 7 ? "Base Layer.FiveWormsEaten" : "Base Layer.OneWormEaten", bar.stateName);
-            Assert.Equal(State.Default, seed.seedState);
+            Animator bar = Get<Animator>(BaseSceneManager<MoneyBar>.Instance, "animator");
+            foreach (int coins in new[] { 1, 2, 7 })
+            {
+                Seed seed = Peck(game, s => s.seedState == State.Worm);
+                Assert.Equal(coins, BaseGameManager<MainManager>.GetInstance().GetCoins());
+                Assert.Equal(coins == 7 ? "Base Layer.FiveWormsEaten" : "Base Layer.OneWormEaten", bar.stateName);
+                Assert.Equal(State.Default, seed.seedState);
+            }
         }
+
+        // Almond seeds start in their hulls: a worm comes out once a bad seed is kicked open.
+        using Game almond = Start(3);
+        List<Seed> seeds = Fruit.GetAllSeeds();
+        while (!seeds.Any(s => s.seedType == Type.Bad && s.seedState == State.Default))
+        {
+            Peck(almond, s => s.seedState == State.Hull);
+        }
+        almond.Driver.Wait(2f);
+        Assert.Contains(seeds, s => s.seedState == State.Worm);
     }
 
     [Fact]
