@@ -21,9 +21,9 @@ public static class Art
     }
 
     /// <summary>A child carrying a component of type T, its own serialized fields filled too.</summary>
-    public static T Add<T>(Transform parent, string name) where T : Component => (T)Add(typeof(T), parent, name, 0);
+    public static T Add<T>(Transform parent, string name) where T : Component => (T)Add(typeof(T), parent, name);
 
-    private static Component Add(Type type, Transform parent, string name, int depth)
+    private static Component Add(Type type, Transform parent, string name)
     {
         GameObject g = Child(parent, name);
         if (typeof(Transform).IsAssignableFrom(type))
@@ -36,14 +36,14 @@ public static class Art
             filter.sharedMesh = new Mesh { vertices = new Vector3[4] };
             g.AddComponent<MeshRenderer>().sharedMaterial = new Material();
         }
-        Fill(c, depth + 1);
+        Fill(c);
         return c;
     }
 
     /// <summary>Fills every empty serialized field of a game script; lists get two entries.</summary>
-    public static void Fill(Component c, int depth = 0)
+    public static void Fill(Component c)
     {
-        if (c.GetType().Assembly != typeof(Gameplay).Assembly || depth > 4)
+        if (c.GetType().Assembly != typeof(Gameplay).Assembly)
         {
             return;
         }
@@ -58,21 +58,14 @@ public static class Art
                 object value = f.GetValue(c);
                 if (value == null || (value is UnityEngine.Object o && !o))
                 {
-                    value = Make(f.FieldType, c.transform, f.Name, depth);
-                }
-                else if (value is IList list && list.Count == 0)
-                {
-                    for (int i = 0; i < 2; i++)
-                    {
-                        list.Add(Make(f.FieldType.GetGenericArguments()[0], c.transform, f.Name + i, depth));
-                    }
+                    value = Make(f.FieldType, c.transform, f.Name);
                 }
                 f.SetValue(c, value);
             }
         }
     }
 
-    private static object Make(Type type, Transform parent, string name, int depth)
+    private static object Make(Type type, Transform parent, string name)
     {
         if (type == typeof(GameObject))
         {
@@ -80,16 +73,12 @@ public static class Art
         }
         if (typeof(Component).IsAssignableFrom(type))
         {
-            return Add(type, parent, name, depth);
+            return Add(type, parent, name);
         }
         if (typeof(UnityEngine.Object).IsAssignableFrom(type))
         {
             UnityEngine.Object asset = type == typeof(RenderTexture) ? new RenderTexture(64, 64, 24) : (UnityEngine.Object)Activator.CreateInstance(type);
             asset.name = name;
-            if (asset is Mesh mesh)
-            {
-                mesh.vertices = new Vector3[4];
-            }
             return asset;
         }
         if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
@@ -100,7 +89,7 @@ public static class Art
             {
                 for (int i = 0; i < 2; i++)
                 {
-                    list.Add(Make(item, parent, name + i, depth));
+                    list.Add(Make(item, parent, name + i));
                 }
             }
             return list;

@@ -11,12 +11,13 @@ public static partial class Scenes
 {
     private static void BuildFeeding()
     {
-        Gameplay gameplay = BuildGameplay(Levels());
+        Gameplay gameplay = new GameObject("Gameplay").AddComponent<Gameplay>();
+        BuildGameplay(gameplay, Levels());
         // The fruits are random, so the HUD shows the score instead of a level number.
         ((Component)Art.Get(Art.Get(gameplay, "hud"), "level")).gameObject.SetActive(false);
-        Common();
-        BackgroundSwitcher background = Object.FindObjectOfType<BackgroundSwitcher>();
+        BackgroundSwitcher background = new GameObject("BackgroundSwitcher").AddComponent<BackgroundSwitcher>();
         Art.Set(background, "feedingBackgrounds", Enumerable.Range(0, 3).Select(i => Art.Child(background.transform, "feedingBackground" + i, false)).ToList());
+        Common(background);
 
         Feeding feeding = new GameObject("Feeding").AddComponent<Feeding>();
         Text score = Art.Add<Text>(feeding.transform, "score");

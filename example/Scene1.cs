@@ -14,9 +14,8 @@ public static partial class Scenes
 
     private static void BuildScene1()
     {
-        Gameplay gameplay = BuildGameplay(Levels());
-        Common();
-        LevelScreen levelScreen = (LevelScreen)Art.Get(gameplay, "levelScreen");
+        Gameplay gameplay = new GameObject("Gameplay").AddComponent<Gameplay>();
+        LevelScreen levelScreen = Art.Child(gameplay.transform, "levelScreen").AddComponent<LevelScreen>();
         Art.Set(levelScreen, "iconHolders", Enumerable.Range(0, Levels().Count).Select(i => Art.Child(levelScreen.transform, "icon" + i).transform).ToList());
         Art.Set(levelScreen, "tops", Enumerable.Range(0, 13).Select(i => Art.Add<Image>(levelScreen.transform, "top" + i).GetComponent<RectTransform>()).ToList());
         Art.Set(levelScreen, "originalLevelIcon", Host.Asset(() =>
@@ -32,7 +31,9 @@ public static partial class Scenes
             }
             return icon;
         }).GetComponent<LevelIcon>());
-        Skins skins = (Skins)Art.Get(gameplay, "skins");
+        Art.Fill(levelScreen);
+        Art.Set(gameplay, "levelScreen", levelScreen);
+        Skins skins = Art.Child(gameplay.transform, "skins").AddComponent<Skins>();
         Art.Set(skins, "birdHolders", Cards(skins.transform, "bird", g => Art.Add<SkeletonGraphic>(g.transform, "skeleton")));
         Art.Set(skins, "priceHolders", Cards(skins.transform, "price", g =>
         {
@@ -40,24 +41,27 @@ public static partial class Scenes
             Art.Add<Text>(Art.Add<BoneFollowerGraphic>(g.transform, "follower").transform, "price");
         }));
         Art.Set(skins, "yellowBacks", Cards(skins.transform, "yellowBack", g => { }));
+        Art.Fill(skins);
+        Art.Set(gameplay, "skins", skins);
+        BuildGameplay(gameplay, Levels());
+        Common(new GameObject("BackgroundSwitcher").AddComponent<BackgroundSwitcher>());
         Modes modes = (Modes)Art.Get(gameplay, "modes");
         Art.Set(modes, "feedingLevelValues", new List<int> { 10, 70, 200 });
         Art.Set(modes, "footballLevelValues", new List<int> { 5, 30, 100 });
         Art.Set(modes, "levelNames", new List<string> { "ROOKIE", "PRO", "MASTER" });
     }
 
-    /// <summary>The Gameplay object with every screen it opens, all hidden until it opens them.</summary>
-    private static Gameplay BuildGameplay(List<Level> levels)
+    /// <summary>Fills the Gameplay object with every screen it opens not set yet, all hidden until it opens them.</summary>
+    private static void BuildGameplay(Gameplay gameplay, List<Level> levels)
     {
-        Gameplay gameplay = new GameObject("Gameplay").AddComponent<Gameplay>();
         Art.Set(gameplay, "levels", levels);
         Art.Fill(gameplay);
         Hen hen = (Hen)Art.Get(gameplay, "hen");
         StepSpawner steps = hen.gameObject.AddComponent<StepSpawner>();
         Art.Set(steps, "stepPrefab", Host.Asset(() => new GameObject("step")));
         Art.Set(steps, "stepEvent", "step");
-        Art.Fill(steps);
         Art.Set(steps, "henSpine", Art.Get(hen, "body"));
+        Art.Fill(steps);
         // The lesson and the fire trail show only while the HUD and the hen play them.
         ((Component)Art.Get(Art.Get(gameplay, "hud"), "tutorial")).gameObject.SetActive(false);
         ((Component)Art.Get(hen, "trailCamera")).gameObject.SetActive(false);
@@ -65,13 +69,12 @@ public static partial class Scenes
         {
             ((Component)Art.Get(gameplay, field)).gameObject.SetActive(false);
         }
-        return gameplay;
     }
 
     /// <summary>The scene objects both level scenes hold: background, coins bar, UI margins, screenshots.</summary>
-    private static void Common()
+    private static void Common(BackgroundSwitcher background)
     {
-        Art.Fill(new GameObject("BackgroundSwitcher").AddComponent<BackgroundSwitcher>());
+        Art.Fill(background);
         Art.Fill(new GameObject("MoneyBar", typeof(RectTransform)).AddComponent<MoneyBar>());
         GameObject canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler));
         Art.Fill(canvas.AddComponent<UI>());

@@ -1,13 +1,10 @@
-// Stand-in for a native share sheet plugin (NativeShare): plain replacement that records the last
-// share and logs it instead of opening the system's share dialog.
+// Stand-in for a native share sheet plugin (NativeShare): plain replacement that logs the share
+// instead of opening the system's share dialog.
 using System.Collections.Generic;
 using UnityEngine;
 
 public class NativeShare
 {
-    /// <summary>The last share handed to the system, null before any.</summary>
-    public static NativeShare last;
-
     public readonly List<string> files = new List<string>();
     public string text;
 
@@ -25,7 +22,6 @@ public class NativeShare
 
     public void Share()
     {
-        last = this;
         Debug.Log("Share: " + text + " [" + string.Join(", ", files) + "]");
     }
 }

@@ -227,7 +227,6 @@ namespace UnityEngine.Purchasing
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable
     }
 
     public class ProductDefinition
@@ -311,7 +310,7 @@ namespace UnityEngine.Purchasing
 
     public class StandardPurchasingModule
     {
-        /// <summary>Set only by a test's own call: purchases and restores are then approved.</summary>
+        /// <summary>Set only by a test's own call: purchases are then approved.</summary>
         public static bool ApprovePurchasesForTests;
 
         public static StandardPurchasingModule Instance()
@@ -382,12 +381,9 @@ namespace UnityEngine.Purchasing
             return (T)(object)this;
         }
 
+        /// <summary>Nothing was bought, so nothing is restored.</summary>
         public void RestoreTransactions(Action<bool> callback)
         {
-            if (StandardPurchasingModule.ApprovePurchasesForTests)
-            {
-                products.all.ForEach(product => listener.ProcessPurchase(new PurchaseEventArgs(product)));
-            }
             callback(true);
         }
     }

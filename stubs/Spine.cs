@@ -23,8 +23,6 @@ namespace Spine
 
     public class TrackEntry
     {
-        internal float delay;
-
         public TrackEntry(Animation animation, bool loop)
         {
             Animation = animation;
@@ -32,7 +30,7 @@ namespace Spine
         }
 
         public Animation Animation { get; private set; }
-        public bool Loop { get; set; }
+        public bool Loop { get; }
         public float TrackTime { get; set; }
         public float AnimationEnd => Animation.Duration;
         /// <summary>True once the entry has played to its end (a looping one: once round).</summary>
@@ -41,22 +39,12 @@ namespace Spine
 
     public class EventData
     {
-        public EventData(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; private set; }
+        public string Name { get; }
     }
 
     public class Event
     {
-        public Event(EventData data)
-        {
-            Data = data;
-        }
-
-        public EventData Data { get; private set; }
+        public EventData Data { get; }
     }
 
     /// <summary>Per track: the current entry and the queue of entries added after it.</summary>
@@ -84,11 +72,10 @@ namespace Spine
             return current[trackIndex] = new TrackEntry(new Animation(animationName), loop);
         }
 
-        /// <summary>Queues an entry that starts delay seconds into the last one, or when it ends if delay is 0.</summary>
+        /// <summary>Queues an entry that starts when the last one ends (every caller passes a delay of 0).</summary>
         public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay)
         {
             TrackEntry entry = new TrackEntry(new Animation(animationName), loop);
-            entry.delay = delay;
             if (GetCurrent(trackIndex) == null)
             {
                 current[trackIndex] = entry;
@@ -111,13 +98,12 @@ namespace Spine
                 while (true)
                 {
                     entry.IsComplete |= entry.TrackTime >= entry.AnimationEnd;
-                    float start = queue.Count > 0 && queue.Peek().delay > 0 ? queue.Peek().delay : entry.AnimationEnd;
-                    if (queue.Count == 0 || entry.TrackTime < start)
+                    if (queue.Count == 0 || entry.TrackTime < entry.AnimationEnd)
                     {
                         break;
                     }
                     TrackEntry next = queue.Dequeue();
-                    next.TrackTime = entry.TrackTime - start;
+                    next.TrackTime = entry.TrackTime - entry.AnimationEnd;
                     entry = current[track] = next;
                 }
                 if (entry.Loop && entry.TrackTime >= entry.AnimationEnd)
@@ -189,7 +175,7 @@ namespace Spine
 
         public Bone FindBone(string boneName)
         {
-            return Blank.Find(bones, boneName, name => new Bone(name));
+            return Blank.Find(bones, boneName, name => new Bone());
         }
 
         public int FindSlotIndex(string slotName)
@@ -206,12 +192,6 @@ namespace Spine
 
     public class Bone
     {
-        public Bone(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; private set; }
         public float Rotation { get; set; }
     }
 
@@ -272,17 +252,10 @@ namespace Spine
         }
 
         public string Name { get; private set; }
-        public AtlasRegion Region { get; set; }
     }
 
     public class AtlasRegion
     {
-        public AtlasRegion(string name)
-        {
-            this.name = name;
-        }
-
-        public readonly string name;
     }
 
     public class Atlas
@@ -291,7 +264,7 @@ namespace Spine
 
         public AtlasRegion FindRegion(string name)
         {
-            return Blank.Find(regions, name, regionName => new AtlasRegion(regionName));
+            return Blank.Find(regions, name, regionName => new AtlasRegion());
         }
     }
 }
@@ -429,14 +402,12 @@ namespace Spine.Unity.Modules.AttachmentTools
     {
         public static Attachment GetClone(this Attachment attachment, bool cloneMeshesAsLinked)
         {
-            Attachment clone = new Attachment(attachment.Name);
-            clone.Region = attachment.Region;
-            return clone;
+            return new Attachment(attachment.Name);
         }
 
+        /// <summary>The blank data has no pixels to take from the region.</summary>
         public static void SetRegion(this Attachment attachment, AtlasRegion region, bool updateOffset)
         {
-            attachment.Region = region;
         }
     }
 }

@@ -28,7 +28,7 @@ namespace UnityEngine
         }
     }
 
-    public enum SpriteMaskInteraction { None, VisibleInsideMask, VisibleOutsideMask }
+    public enum SpriteMaskInteraction { None, VisibleOutsideMask }
 
     public class SpriteRenderer : Renderer
     {
@@ -101,23 +101,18 @@ namespace UnityEngine
 
         public void SetPosition(int index, Vector3 position) => points[index] = position;
 
-        public Vector3 GetPosition(int index) => points[index];
-
         /// <summary>Sets up to the renderer's count of points (two); the count stays.</summary>
         public void SetPositions(Vector3[] positions) => Array.Copy(positions, points, Math.Min(positions.Length, points.Length));
     }
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-
-        public void Play() => isPlaying = true;
+        public void Play() { }
     }
 
     public class AudioSource : Behaviour
     {
         public float pitch { get; set; } = 1f;
-        public float volume { get; set; } = 1f;
         public bool mute { get; set; }
         public bool isPlaying { get; private set; }
 
@@ -248,14 +243,11 @@ namespace UnityEngine
 
     public enum AndroidActivityIndicatorStyle { DontShow, Dark }
 
-    /// <summary>The device's spinning activity indicator: only its state is kept.</summary>
+    /// <summary>The device's spinning activity indicator: there is no screen to spin it on.</summary>
     public static class Handheld
     {
-        public static AndroidActivityIndicatorStyle activityIndicatorStyle { get; private set; } = AndroidActivityIndicatorStyle.DontShow;
-        public static bool activityIndicatorShown { get; private set; }
-
-        public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) => activityIndicatorStyle = style;
-        public static void StartActivityIndicator() => activityIndicatorShown = activityIndicatorStyle != AndroidActivityIndicatorStyle.DontShow;
-        public static void StopActivityIndicator() => activityIndicatorShown = false;
+        public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) { }
+        public static void StartActivityIndicator() { }
+        public static void StopActivityIndicator() { }
     }
 }

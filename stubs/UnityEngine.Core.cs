@@ -58,7 +58,6 @@ namespace UnityEngine
         internal bool keepOnLoad;
         internal bool asset;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
         public GameObject(string name, params Type[] components) : this(name, components.Contains(typeof(RectTransform)))
         {
@@ -129,8 +128,6 @@ namespace UnityEngine
         internal override void SetName(string value) => gameObject.name = value;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public void SendMessage(string methodName) => gameObject.SendMessage(methodName);
     }
@@ -178,14 +175,6 @@ namespace UnityEngine
             }
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in Engine.coroutines.Where(c => c.owner == this && c.Root == routine))
-            {
-                c.done = true;
-            }
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in Engine.coroutines.Where(c => c.owner == this))
@@ -206,7 +195,6 @@ namespace UnityEngine
         public Transform parent { get => parentField; set => SetParent(value, true); }
         public Transform root => parentField == null ? this : parentField.root;
 
-        public void SetParent(Transform newParent) => SetParent(newParent, true);
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
             Vector3 worldPosition = position;
@@ -252,10 +240,8 @@ namespace UnityEngine
             set => localRotation = parentField == null ? value : Quaternion.Inverse(parentField.rotation) * value;
         }
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles => rotation.eulerAngles;
         public Vector3 lossyScale => parentField == null ? localScale : Vector3.Scale(parentField.lossyScale, localScale);
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
 
         public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
@@ -320,10 +306,7 @@ namespace UnityEngine
         {
             this.owner = owner;
             stack.Push(routine);
-            Root = routine;
         }
-
-        internal IEnumerator Root { get; }
 
         internal bool Ready(bool atEndOfFrame) => !done && endOfFrame == atEndOfFrame && Time.frameCount >= resumeFrame
             && Time.time >= resumeTime && (awaited == null || awaited.done);
@@ -388,12 +371,7 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
     }
 
-    public enum KeyCode
-    {
-        None, Backspace, Tab, Return, Escape, Space, UpArrow, DownArrow, RightArrow, LeftArrow,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9
-    }
+    public enum KeyCode { Escape, LeftArrow, RightArrow, C }
 
     /// <summary>The host sets what is held; down and up are worked out once a frame.</summary>
     public static class Input
@@ -444,15 +422,15 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; set; } = 1080;
-        public static int height { get; set; } = 1920;
+        public static int width => 1080;
+        public static int height => 1920;
     }
 
-    public enum RuntimePlatform { Android, IPhonePlayer, OSXPlayer, WindowsPlayer, LinuxPlayer }
+    public enum RuntimePlatform { Android, IPhonePlayer, OSXPlayer }
 
     public static class Application
     {
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+        public static RuntimePlatform platform => RuntimePlatform.Android;
         public static string persistentDataPath => Host.DataPath;
         public static void Quit() => Host.QuitRequested = true;
     }
@@ -844,13 +822,6 @@ namespace UnityEngine
 
         internal static T Clone<T>(T original, Transform parent, bool placed, Vector3 position, Quaternion rotation) where T : Object
         {
-            if (!(original is GameObject) && !(original is Component))
-            {
-                T copy = (T)Activator.CreateInstance(original.GetType(), true);
-                CopyFields(original, copy, new Dictionary<Object, Object>(), true);
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
             GameObject source = original as GameObject ?? ((Component)(object)original).gameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             return Suspended(() =>

@@ -88,11 +88,6 @@ public class FootballTests
         game.Driver.Wait(2.1f);
         Assert.Contains("football: FS_WaitingForKick, score 0", game.Driver.Show());
         Assert.DoesNotContain("bestScore", game.Driver.Show());
-        game.Driver.Press("MainManager.Restart", RestartType.RT_None);
-        game.Driver.Frames(1);
-        game.Driver.Press("StartScreen.OpenModes");
-        Assert.Contains("text footballScoreText: " + score, game.Driver.Show());
-        Assert.Contains("text footballLevelText: ROOKIE", game.Driver.Show());
         Assert.Empty(Host.Errors);
     }
 

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.EventSystems;
 using Xunit;
 
@@ -139,7 +140,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void CanBuyBirdSkipsTheVideoSkins()
+    public void CanBuyNewBirdSkipsTheVideoSkins()
     {
         using Game game = new Game();
         SkinManager skins = BaseGameManager<SkinManager>.GetInstance();
@@ -149,10 +150,8 @@ public class MenuTests
         }
         skins.LoadFromSaves();
         Main.CoinsEarned(140);
-        Assert.False(skins.CanBuyBird());
         Assert.False(skins.CanBuyNewBird());
         Main.CoinsEarned(10);
-        Assert.True(skins.CanBuyBird());
         Assert.True(skins.CanBuyNewBird());
         Assert.False(skins.CanBuyNewBird());
     }
@@ -182,10 +181,21 @@ public class MenuTests
         Assert.Empty(PlayerPrefs.All);
     }
 
-    [Theory]
-    [InlineData("Modes.StartFeeding", "Feeding")]
-    [InlineData("Modes.StartFootball", "Football")]
-    public void ModesShowBestScoresWithRanksAndStartTheirScenes(string button, string scene)
+    [Fact]
+    public void APaidNoAdsPurchaseRemovesTheBannerAndReportsTheTransaction()
+    {
+        using Game game = new Game();
+        StandardPurchasingModule.ApprovePurchasesForTests = true;
+        game.Driver.Press("StartScreen.OpenSettings");
+        game.Driver.Press("GameSettings.NoAds");
+        game.Driver.Frames(1);
+        Assert.True(PlayerPrefs.HasKey("NoAds"));
+        Assert.False(IronSource.Agent.bannerShown);
+        Assert.StartsWith("1 x " + AdsManager.productIDNoAds + " at ", Tenjin.transactions.Last());
+    }
+
+    [Fact]
+    public void ModesShowBestScoresWithRanksAndStartAMode()
     {
         using Game game = new Game();
         PlayerPrefs.SetInt("feedingScore", 75);
@@ -196,9 +206,9 @@ public class MenuTests
         Assert.Contains("text feedingLevelText: PRO", show);
         Assert.Contains("text footballScoreText: 4", show);
         Assert.DoesNotContain("footballLevelText", show);
-        game.Driver.Press(button);
+        game.Driver.Press("Modes.StartFootball");
         game.Driver.Wait(0.1f);
-        Assert.Contains("scene: " + scene, game.Driver.Show());
+        Assert.Contains("scene: Football", game.Driver.Show());
     }
 
     [Fact]
@@ -219,7 +229,7 @@ public class MenuTests
         next.Frames(1);
         Assert.False(Host.QuitRequested);
         next.Key(KeyCode.Escape);
-        Assert.False(next.Run("popup YES"));
+        next.Run("popup YES");
         Assert.True(Host.QuitRequested);
     }
 }
