@@ -129,7 +129,8 @@ public class LevelTests
             float radius = level.radius, henSpeed = Mathf.Abs(level.GetHenSpeed());
             bool hull = false;
             Seed seed = Peck(game, s => (hull = s.seedState == State.Hull) || Good(s));
-            Assert.Equal(hull ? State.Default : State.Eaten, seed.seedState);
+            // A bad seed kicked out of its hull may let its worm out at once.
+            Assert.Contains(seed.seedState, hull ? new[] { State.Default, State.Worm } : new[] { State.Eaten });
             Assert.Equal(hull ? left : left - 1, level.SeedsLeft());
             Assert.Equal(n == 4, game.Driver.Show().Contains("hen: run_ak47_attack / run_ak47") && !Get<AudioSource>(seed, "chvak").isPlaying);
             Assert.Equal(level is Shrink, level.radius < radius && Mathf.Abs(level.GetHenSpeed()) > henSpeed);
