@@ -5,7 +5,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Spine.Unity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

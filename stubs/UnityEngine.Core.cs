@@ -496,7 +496,7 @@ namespace UnityEngine
     {
         internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
-        private static string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".peckgame");
+        private static string dataPath;
 
         public static Action<string> Log = Console.WriteLine;
         public static readonly List<string> Errors = new List<string>();
