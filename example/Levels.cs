@@ -35,7 +35,7 @@ public static partial class Scenes
         Fruit<Garnet>("Garnet", typeof(Seed), l =>
         {
             Numbers(l, seeds: 14, bad: 0, special: Level.GameplayChangingSeedType.GCST_Fire);
-            Rings(l, seeds: new List<int> { 14, 10 }, bad: new List<int> { 2, 2 }, bombs: new List<int> { 1, 0 }, lasers: new List<int> { 1, 0 });
+            Rings(l, seeds: new List<int> { 14, 10, 6 }, bad: new List<int> { 2, 2, 1 }, bombs: new List<int> { 1, 0, 0 }, lasers: new List<int> { 1, 0, 0 });
         }),
         Fruit<Hazelnut>("Hazelnut", typeof(HazelnutSeed), l =>
         {
@@ -44,9 +44,10 @@ public static partial class Scenes
         }),
         Fruit<Shrink>("Shrink", typeof(Seed), l =>
         {
-            Numbers(l, seeds: 14, bad: 3, insect: true, special: Level.GameplayChangingSeedType.GCST_UFO);
+            Numbers(l, seeds: 20, bad: 3, bombs: 1, insect: true, special: Level.GameplayChangingSeedType.GCST_UFO);
             Art.Set(l, "speedMultiplicator", 2f);
             Art.Set(Art.Get(l, "insectPrefab"), "isGood", true);
+            Art.Set(l, "laserSeedsAmount", 1);
             Art.Set(l, "colorSeedsAmount", 1);
         }),
         Fruit<Watermelon>("Watermelon", typeof(Seed), l =>

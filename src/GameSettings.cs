@@ -86,6 +86,7 @@ public class GameSettings : MonoBehaviour
         // again.
         PlayerPrefs.DeleteAll();
         PlayerPrefs.Save();
+        UpdateSoundSettings();
     }
 
     public void TestAds()

@@ -95,14 +95,12 @@ public class Garnet : Level
             {
                 iter++;
                 int sd = Random.Range(prevRange, range);
-                bool canBeAdded = true;
+                // A candidate needs to be at least 4 slots from the first seed and from earlier
+                // specials, measured both ways round the ring for the specials.
+                bool canBeAdded = Mathf.Abs(indexOfFirstSeed - sd) >= 4;
                 foreach (var b in bombSeedsIndexes)
                 {
-                    // A candidate needs to be at least 4 slots from the first seed and from
-                    // earlier specials, with one ring length added to catch wrap-around. Only the
-                    // first candidate is accepted without checks because the loop body runs over
-                    // an empty list.
-                    if (Mathf.Abs(indexOfFirstSeed - sd) < 4 || Mathf.Abs(b - sd) < 4 || Mathf.Abs(b + seedsOnRadiuses[i] - sd) < 4)
+                    if (Mathf.Abs(b - sd) < 4 || seedsOnRadiuses[i] - Mathf.Abs(b - sd) < 4)
                     {
                         canBeAdded = false;
                     }
@@ -118,7 +116,7 @@ public class Garnet : Level
                     }
                     else
                     {
-                        badSeedsIndexes.Add(0);
+                        badSeedsIndexes.Add(prevRange);
                     }
                     if (sd - 1 >= prevRange)
                     {
@@ -126,7 +124,7 @@ public class Garnet : Level
                     }
                     else
                     {
-                        badSeedsIndexes.Add(seedsAmount - 1);
+                        badSeedsIndexes.Add(range - 1);
                     }
                 }
             }
@@ -135,10 +133,10 @@ public class Garnet : Level
             {
                 iter++;
                 int sd = Random.Range(prevRange, range);
-                bool canBeAdded = true;
+                bool canBeAdded = Mathf.Abs(indexOfFirstSeed - sd) >= 4;
                 foreach (var b in laserSeedsIndexes)
                 {
-                    if (Mathf.Abs(indexOfFirstSeed - sd) < 4 || Mathf.Abs(b - sd) < 4 || Mathf.Abs(b + seedsOnRadiuses[i] - sd) < 4)
+                    if (Mathf.Abs(b - sd) < 4 || seedsOnRadiuses[i] - Mathf.Abs(b - sd) < 4)
                     {
                         canBeAdded = false;
                     }
@@ -146,7 +144,7 @@ public class Garnet : Level
 
                 foreach (var b in bombSeedsIndexes)
                 {
-                    if (Mathf.Abs(indexOfFirstSeed - sd) < 4 || Mathf.Abs(b - sd) < 4 || Mathf.Abs(b + seedsOnRadiuses[i] - sd) < 4)
+                    if (Mathf.Abs(b - sd) < 4 || seedsOnRadiuses[i] - Mathf.Abs(b - sd) < 4)
                     {
                         canBeAdded = false;
                     }
@@ -160,7 +158,7 @@ public class Garnet : Level
                     }
                     else
                     {
-                        badSeedsIndexes.Add(0);
+                        badSeedsIndexes.Add(prevRange);
                     }
                     if (sd - 1 >= prevRange)
                     {
@@ -168,28 +166,28 @@ public class Garnet : Level
                     }
                     else
                     {
-                        badSeedsIndexes.Add(seedsAmount - 1);
+                        badSeedsIndexes.Add(range - 1);
                     }
                 }
             }
             iter = 0;
-            // Colour seeds are spaced only from lasers and bombs, so two colour seeds can sit side
-            // by side.
+            // Colour seeds are spaced only from the first seed, lasers and bombs, so two colour
+            // seeds can sit side by side.
             while (colorSeedsIndexes.Count < colorSeedsAmount[i] && iter < 100)
             {
                 iter++;
                 int sd = Random.Range(prevRange, range);
-                bool canBeAdded = true;
+                bool canBeAdded = Mathf.Abs(indexOfFirstSeed - sd) >= 4;
                 foreach (var b in laserSeedsIndexes)
                 {
-                    if (Mathf.Abs(indexOfFirstSeed - sd) < 4 || Mathf.Abs(b - sd) < 4 || Mathf.Abs(b + seedsOnRadiuses[i] - sd) < 4)
+                    if (Mathf.Abs(b - sd) < 4 || seedsOnRadiuses[i] - Mathf.Abs(b - sd) < 4)
                     {
                         canBeAdded = false;
                     }
                 }
                 foreach (var b in bombSeedsIndexes)
                 {
-                    if (Mathf.Abs(indexOfFirstSeed - sd) < 4 || Mathf.Abs(b - sd) < 4 || Mathf.Abs(b + seedsOnRadiuses[i] - sd) < 4)
+                    if (Mathf.Abs(b - sd) < 4 || seedsOnRadiuses[i] - Mathf.Abs(b - sd) < 4)
                     {
                         canBeAdded = false;
                     }
@@ -220,7 +218,7 @@ public class Garnet : Level
             {
                 // Special slots get a fixed weight of 100 and ordinary slots a random 90 to 110,
                 // so gaps vary slightly without squeezing the specials.
-                float dist = bombSeedsIndexes.Contains(k) || laserSeedsIndexes.Contains(k) || k == indexOfFirstSeed || colorSeedsIndexes.Contains(k) ? 100.0f : Random.Range(90.0f, 110.0f);
+                float dist = bombSeedsIndexes.Contains(k + prevRange) || laserSeedsIndexes.Contains(k + prevRange) || k == indexOfFirstSeed || colorSeedsIndexes.Contains(k + prevRange) ? 100.0f : Random.Range(90.0f, 110.0f);
                 spaces.Add(dist);
                 summ += dist;
             }
@@ -329,8 +327,9 @@ public class Garnet : Level
         goodSeedCounter--;
         goodSeedsOnRadiuses[currentRow]--;
         // When the current ring is cleared it is removed, the hen moves inward, and the worm timer
-        // restarts for the new ring.
-        if (goodSeedsOnRadiuses[currentRow] == 0)
+        // restarts for the new ring. A ring that a bomb has already cleared goes the same way as
+        // soon as the hen reaches it.
+        for (int row = currentRow; row == currentRow && goodSeedsOnRadiuses[row] == 0; row++)
         {
             StartCoroutine(DestroyLayerCoroutine(currentRow));
             henHolder.transform.localPosition += new Vector3(0, radiusShift * 1.1f, 0);
@@ -385,12 +384,15 @@ public class Garnet : Level
         goodSeedCounter--;
         goodSeedsOnRadiuses[i]--;
         // This checks currentRow rather than the ring just decremented, so only the active ring
-        // being emptied removes a layer.
-        if (goodSeedsOnRadiuses[currentRow] == 0)
+        // being emptied removes a layer; an inner ring emptied first goes when the hen reaches it.
+        for (int row = currentRow; row == currentRow && goodSeedsOnRadiuses[row] == 0; row++)
         {
             StartCoroutine(DestroyLayerCoroutine(currentRow));
             henHolder.transform.localPosition += new Vector3(0, radiusShift * 1.1f, 0);
-            currentRow++;
+            if (currentRow < goodSeedsOnRadiuses.Count - 1)
+            {
+                currentRow++;
+            }
             UpdateSeedVisual();
             if (wormCoroutine != null)
             {
@@ -407,12 +409,16 @@ public class Garnet : Level
     {
         goodSeedCounter--;
         goodSeedsOnRadiuses[row]--;
-        if (goodSeedsOnRadiuses[currentRow] == 0)
+        // An inner ring emptied here before the current one is removed when the hen reaches it.
+        for (int r = currentRow; r == currentRow && goodSeedsOnRadiuses[r] == 0; r++)
         {
-            StartCoroutine(DestroyLayerCoroutine(row));
+            StartCoroutine(DestroyLayerCoroutine(currentRow));
             UpdateSeedVisual();
             henHolder.transform.localPosition += new Vector3(0, radiusShift * 1.1f, 0);
-            currentRow++;
+            if (currentRow < goodSeedsOnRadiuses.Count - 1)
+            {
+                currentRow++;
+            }
             UpdateSeedVisual();
             if (wormCoroutine != null)
             {
@@ -649,9 +655,9 @@ public class Garnet : Level
 
         for (int i = 0; i < neighbours.Count; i++)
         {
-            // Counters are updated only for targets still Default after the one-second delay, so
-            // seeds eaten meanwhile are not counted twice.
-            if (neighbours[i].seedState == Seed.SeedState.Default)
+            // Counters are updated only for targets still Default (or showing their worm) after the
+            // one-second delay, so seeds eaten meanwhile are not counted twice.
+            if (neighbours[i].seedState == Seed.SeedState.Default || neighbours[i].seedState == Seed.SeedState.Worm)
             {
                 if (neighbours[i].seedType == Seed.SeedType.Good)
                 {

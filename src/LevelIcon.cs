@@ -91,6 +91,7 @@ public class LevelIcon : MonoBehaviour
 	/// </summary>
 	public void Init(bool isActive, bool isVideo, bool isLocked, Level.FruitType fruitType, bool hasFog, int n, int stars)
 	{
+		isNext = false;
 		if (isActive)
 		{
 			lockedPicture.gameObject.SetActive(value: false);

@@ -96,13 +96,12 @@ public class LevelScreen : MonoBehaviour
 	{
         if (isPointerDown)
         {
-            // Only upward pointer travel counts as a drag, so downward movement still lets a tap
-            // through.
+            // Pointer travel either way counts as a drag, so the release after it is not a tap.
             float speed = Input.mousePosition.y - previousPointerPosition.y;
             // Converted to units per second because the position step below multiplies by
             // deltaTime again.
             currentSkinsSpeed = speed / Time.deltaTime;
-            if (speed > 0)
+            if (speed != 0)
             {
                 isPointerMoved = true;
             }
@@ -176,7 +175,7 @@ public class LevelScreen : MonoBehaviour
 
 	public void OnLevelClicked (int n)
 	{
-        // A tap that follows an upward drag since pointer down is ignored.
+        // A tap that follows a drag since pointer down is ignored.
         if (!isPointerMoved)
         {
     		if (n <= BaseSceneManager<Gameplay>.Instance.GetLastLevelUnlocked())

@@ -446,6 +446,10 @@ public class Seed : MonoBehaviour
         {
             StopCoroutine(wormCoroutine);
         }
+        if (tutorArrow && tutorArrow.activeInHierarchy)
+        {
+            tutorArrow.SetActive(false);
+        }
         if (seedState == SeedState.Worm)
         {
             seedState = SeedState.Default;
@@ -674,6 +678,7 @@ public class Seed : MonoBehaviour
         else
         {
 		    gm = Instantiate(good.gameObject, good.transform.position, good.transform.rotation);
+		    gm.transform.localScale = good.transform.lossyScale;
 		}
 		UpdateVisual();
 		return gm;

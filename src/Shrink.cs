@@ -96,7 +96,7 @@ public class Shrink : Level
         int counter = 0;
         // At most 100 draws are made, so a crowded ring can end up with fewer bombs than
         // bombsAmount. A draw is rejected if it lies within 3 slots of a chosen bomb or of the
-        // special seed. The distance is tested both directly and with n moved one lap forward.
+        // special seed. The distance is tested both directly and the other way round the ring.
         while (bombNumbers.Count < bombsAmount && counter < 100)
         {
             counter++;
@@ -104,12 +104,12 @@ public class Shrink : Level
             bool goodNumber = true;
             foreach (int n in bombNumbers)
             {
-                if (Mathf.Abs(n - number) < 4 || Mathf.Abs(n + seedsAmount - number) < 4)
+                if (Mathf.Abs(n - number) < 4 || seedsAmount - Mathf.Abs(n - number) < 4)
                 {
                     goodNumber = false;
                 }
             }
-            if (Mathf.Abs(gameplayChangingSeedNumber - number) < 4 || Mathf.Abs(gameplayChangingSeedNumber + seedsAmount - number) < 4)
+            if (Mathf.Abs(gameplayChangingSeedNumber - number) < 4 || seedsAmount - Mathf.Abs(gameplayChangingSeedNumber - number) < 4)
             {
                 goodNumber = false;
             }
@@ -147,19 +147,19 @@ public class Shrink : Level
             bool goodNumber = true;
             foreach (int n in laserNumbers)
             {
-                if (Mathf.Abs(n - number) < 4 || Mathf.Abs(n + seedsAmount - number) < 4)
+                if (Mathf.Abs(n - number) < 4 || seedsAmount - Mathf.Abs(n - number) < 4)
                 {
                     goodNumber = false;
                 }
             }
             foreach (int n in bombNumbers)
             {
-                if (Mathf.Abs(n - number) < 4 || Mathf.Abs(n + seedsAmount - number) < 4)
+                if (Mathf.Abs(n - number) < 4 || seedsAmount - Mathf.Abs(n - number) < 4)
                 {
                     goodNumber = false;
                 }
             }
-            if (Mathf.Abs(gameplayChangingSeedNumber - number) < 4 || Mathf.Abs(gameplayChangingSeedNumber + seedsAmount - number) < 4)
+            if (Mathf.Abs(gameplayChangingSeedNumber - number) < 4 || seedsAmount - Mathf.Abs(gameplayChangingSeedNumber - number) < 4)
             {
                 goodNumber = false;
             }
@@ -194,26 +194,26 @@ public class Shrink : Level
             bool goodNumber = true;
             foreach (int n in laserNumbers)
             {
-                if (Mathf.Abs(n - number) < 4 || Mathf.Abs(n + seedsAmount - number) < 4)
+                if (Mathf.Abs(n - number) < 4 || seedsAmount - Mathf.Abs(n - number) < 4)
                 {
                     goodNumber = false;
                 }
             }
             foreach (int n in bombNumbers)
             {
-                if (Mathf.Abs(n - number) < 4 || Mathf.Abs(n + seedsAmount - number) < 4)
+                if (Mathf.Abs(n - number) < 4 || seedsAmount - Mathf.Abs(n - number) < 4)
                 {
                     goodNumber = false;
                 }
             }
             foreach (int n in colorNumbers)
             {
-                if (Mathf.Abs(n - number) < 4 || Mathf.Abs(n + seedsAmount - number) < 4)
+                if (Mathf.Abs(n - number) < 4 || seedsAmount - Mathf.Abs(n - number) < 4)
                 {
                     goodNumber = false;
                 }
             }
-            if (Mathf.Abs(gameplayChangingSeedNumber - number) < 4 || Mathf.Abs(gameplayChangingSeedNumber + seedsAmount - number) < 4)
+            if (Mathf.Abs(gameplayChangingSeedNumber - number) < 4 || seedsAmount - Mathf.Abs(gameplayChangingSeedNumber - number) < 4)
             {
                 goodNumber = false;
             }
@@ -589,7 +589,7 @@ public class Shrink : Level
             {
                 GoodSeedEaten();
             }
-            if (neighbours[i].seedState == Seed.SeedState.Default && neighbours[i].seedType == Seed.SeedType.Bad && neighbours[i].seedState == Seed.SeedState.Worm)
+            if (neighbours[i].seedType == Seed.SeedType.Bad && neighbours[i].seedState == Seed.SeedState.Worm)
             {
                 WormEaten(neighbours[i].wormSize);
             }
@@ -629,7 +629,9 @@ public class Shrink : Level
         int fuckCounter = 0;
         ShrinkFruit(bomb);
         List<Seed> toExplode = new List<Seed>();
-        int currentIndex = initialIndex;
+        // ShrinkFruit took the bomb out of the list, so its right neighbour now sits at its old
+        // index.
+        int currentIndex = initialIndex - 1;
         for (int i = 0; i < 2; i++)
         {
             currentIndex++;

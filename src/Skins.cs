@@ -88,7 +88,7 @@ public class Skins : MonoBehaviour
             }
             if(BaseGameManager<SkinManager>.GetInstance().IsSkinUnlocked(i)) {
                 birdHolders[i].GetComponentInChildren<SkeletonGraphic>().color = Color.white;
-                priceHolders[i].GetComponentInChildren<BoneFollowerGraphic>().gameObject.SetActive(false);
+                priceHolders[i].GetComponentInChildren<BoneFollowerGraphic>(true).gameObject.SetActive(false);
                 yellowBacks[i].SetActive(false);
             } else {
                 // Locked skins are shown as black silhouettes.
@@ -135,7 +135,7 @@ public class Skins : MonoBehaviour
         if(isPointerDown) {
             float currentMovement = Input.mousePosition.y - previousPointerPosition.y;
             currentSkinsSpeed = currentMovement / Time.deltaTime;
-            if(currentMovement > 0) {
+            if(currentMovement != 0) {
                 isPointerMoved = true;
             }
             previousPointerPosition = Input.mousePosition;

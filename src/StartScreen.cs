@@ -52,6 +52,7 @@ public class StartScreen : MonoBehaviour
         // Unity stops coroutines when the object is disabled, so each enable starts a fresh
         // polling loop.
         StartCoroutine(DailyBonusCoroutine());
+        logo.AnimationState.Event -= HandleEvent;
         logo.AnimationState.Event += HandleEvent;
     }
 

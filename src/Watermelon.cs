@@ -98,7 +98,8 @@ public class Watermelon : Level
 			num += seedsOnRadiuses[j];
 			int num3 = 0;
 			// At most 100 tries per kind, so a crowded row can end up with fewer than asked for.
-			// Candidates closer than 4 indices to one already placed are rejected.
+			// Candidates closer than 4 indices to one already placed, either way round the row, are
+			// rejected.
 			while (list2.Count < bombsOnRadiuses[j] && num3 < 100)
 			{
 				num3++;
@@ -106,7 +107,7 @@ public class Watermelon : Level
 				bool flag = true;
 				foreach (int item2 in list2)
 				{
-					if (Mathf.Abs(item2 - item) < 4 || Mathf.Abs(item2 + seedsOnRadiuses[j] - item) < 4)
+					if (Mathf.Abs(item2 - item) < 4 || seedsOnRadiuses[j] - Mathf.Abs(item2 - item) < 4)
 					{
 						flag = false;
 					}
@@ -122,7 +123,7 @@ public class Watermelon : Level
 					}
 					else
 					{
-						list.Add(0);
+						list.Add(num2);
 					}
 					if (item - 1 >= num2)
 					{
@@ -130,7 +131,7 @@ public class Watermelon : Level
 					}
 					else
 					{
-						list.Add(seedsAmount - 1);
+						list.Add(num - 1);
 					}
 				}
 			}
@@ -142,14 +143,14 @@ public class Watermelon : Level
 				bool flag2 = true;
 				foreach (int item4 in list3)
 				{
-					if (Mathf.Abs(item4 - item3) < 4 || Mathf.Abs(item4 + seedsOnRadiuses[j] - item3) < 4)
+					if (Mathf.Abs(item4 - item3) < 4 || seedsOnRadiuses[j] - Mathf.Abs(item4 - item3) < 4)
 					{
 						flag2 = false;
 					}
 				}
 				foreach (int item5 in list2)
 				{
-					if (Mathf.Abs(item5 - item3) < 4 || Mathf.Abs(item5 + seedsOnRadiuses[j] - item3) < 4)
+					if (Mathf.Abs(item5 - item3) < 4 || seedsOnRadiuses[j] - Mathf.Abs(item5 - item3) < 4)
 					{
 						flag2 = false;
 					}
@@ -163,7 +164,7 @@ public class Watermelon : Level
 					}
 					else
 					{
-						list.Add(0);
+						list.Add(num2);
 					}
 					if (item3 - 1 >= num2)
 					{
@@ -171,7 +172,7 @@ public class Watermelon : Level
 					}
 					else
 					{
-						list.Add(seedsAmount - 1);
+						list.Add(num - 1);
 					}
 				}
 			}
@@ -183,14 +184,14 @@ public class Watermelon : Level
 				bool flag3 = true;
 				foreach (int item7 in list3)
 				{
-					if (Mathf.Abs(item7 - item6) < 4 || Mathf.Abs(item7 + seedsOnRadiuses[j] - item6) < 4)
+					if (Mathf.Abs(item7 - item6) < 4 || seedsOnRadiuses[j] - Mathf.Abs(item7 - item6) < 4)
 					{
 						flag3 = false;
 					}
 				}
 				foreach (int item8 in list2)
 				{
-					if (Mathf.Abs(item8 - item6) < 4 || Mathf.Abs(item8 + seedsOnRadiuses[j] - item6) < 4)
+					if (Mathf.Abs(item8 - item6) < 4 || seedsOnRadiuses[j] - Mathf.Abs(item8 - item6) < 4)
 					{
 						flag3 = false;
 					}
@@ -218,7 +219,7 @@ public class Watermelon : Level
 			float num4 = 0f;
 			for (int k = 0; k < seedsOnRadiuses[j]; k++)
 			{
-				float item10 = ((list4.Contains(k) || list2.Contains(k) || list3.Contains(k)) ? 100f : Random.Range(90f, 110f));
+				float item10 = ((list4.Contains(k + num2) || list2.Contains(k + num2) || list3.Contains(k + num2)) ? 100f : Random.Range(90f, 110f));
 				list5.Add(item10);
 				num4 += item10;
 			}

@@ -228,8 +228,12 @@ public class LevelTests
         void Counted() => Assert.Equal(seeds.Count(s => s.seedType == Type.Good && s.seedState != State.Eaten), Fruit.SeedsLeft());
 
         int bomb = seeds.IndexOf(Peck(game, s => s.seedType == Type.Bomb));
-        Assert.All(new[] { -2, -1, 1, 2 }, i => Assert.Equal(State.Eaten, seeds[(bomb + i + seeds.Count) % seeds.Count].seedState));
+        Seed[] blown = new[] { -2, -1, 1, 2 }.Select(i => seeds[(bomb + i + seeds.Count) % seeds.Count]).ToArray();
+        Assert.All(blown, s => Assert.Equal(State.Eaten, s.seedState));
         Counted();
+        // The pieces that fly off keep the size they had on the fruit.
+        Assert.Equal(blown.Select(s => Math.Round(s.transform.lossyScale.x, 3)).OrderBy(x => x),
+            Host.Objects.Where(g => g.name == "good(Clone)" || g.name == "bad(Clone)").Select(g => Math.Round(g.transform.localScale.x, 3)).OrderBy(x => x));
 
         List<Seed> bad = seeds.Where(s => s.seedType == Type.Bad && s.seedState != State.Eaten).ToList();
         Peck(game, s => s.seedType == Type.Color);
@@ -246,6 +250,53 @@ public class LevelTests
         game.Driver.Wait(1.1f);
         Assert.Equal(eaten + 6, Eaten());
         Counted();
+    }
+
+    [Fact]
+    public void ShrinkBombTakesTwoSeedsEachSideAndLaserTargetsPayForTheirWorms()
+    {
+        using Game game = Start(8);
+        List<Seed> ring = new List<Seed>(Fruit.GetAllSeeds());
+        int bomb = ring.IndexOf(Peck(game, s => s.seedType == Type.Bomb));
+        Assert.All(new[] { -2, -1, 1, 2 }, i => Assert.Equal(State.Eaten, ring[(bomb + i + ring.Count) % ring.Count].seedState));
+        Assert.NotEqual(State.Eaten, ring[(bomb + 3) % ring.Count].seedState);
+
+        int coins = BaseGameManager<MainManager>.GetInstance().GetCoins();
+        Peck(game, s => s.seedType == Type.Laser);
+        List<Seed> bad = Fruit.GetAllSeeds().Where(s => s.seedType == Type.Bad).ToList();
+        bad.Where(s => s.seedState == State.Default).ToList().ForEach(s => s.WormGetOut());
+        game.Driver.Wait(1.1f);
+        Assert.Equal(coins + bad.Where(s => s.seedState == State.Eaten).Sum(s => s.wormSize), BaseGameManager<MainManager>.GetInstance().GetCoins());
+    }
+
+    [Fact]
+    public void GarnetKeepsItsSpecialSeedAndRemovesARingABlastClearedWhenTheHenGetsThere()
+    {
+        using Game game = Start(6);
+        Garnet garnet = (Garnet)Fruit;
+        List<int> rings = Get<List<int>>(garnet, "seedsOnRadiuses");
+        List<Seed> seeds = garnet.GetAllSeeds();
+        int fire = seeds.FindIndex(s => s.seedType == Type.Fire);
+        Assert.InRange(fire, 0, rings[0] - 1);
+        Assert.DoesNotContain(seeds.Take(rings[0]), s => (s.seedType == Type.Bomb || s.seedType == Type.Laser) && Math.Abs(seeds.IndexOf(s) - fire) < 4);
+
+        // A blast from the outer ring takes the second ring's last good seeds first.
+        foreach (Seed seed in seeds.Skip(rings[0]).Take(rings[1]).Where(s => s.seedType == Type.Good))
+        {
+            seed.TakeSeed();
+            garnet.GoodSeedEaten(1);
+        }
+        while (seeds.Take(rings[0]).Any(s => s.seedType == Type.Good && s.seedState != State.Eaten))
+        {
+            Peck(game, Good);
+        }
+        Assert.All(seeds.Skip(rings[0]).Take(rings[1]), s => Assert.Equal(State.Eaten, s.seedState));
+        while (Fruit.SeedsLeft() > 0)
+        {
+            Peck(game, Good);
+        }
+        game.Driver.Wait(2.1f);
+        Assert.Contains("LEVEL: 8", game.Driver.Show());
     }
 
     [Theory]

@@ -84,6 +84,22 @@ public class MenuTests
         Assert.Equal(level == 3 ? 2 : 1, PlayerPrefs.GetInt("lastLevelUnlocked"));
     }
 
+    [Theory]
+    [InlineData("LevelScreen", "OpenLevels", "OnLevelClicked")]
+    [InlineData("Skins", "OpenSkins", "OnSkinClicked")]
+    public void ADragDownTheListIsNoTap(string list, string open, string click)
+    {
+        using Game game = new Game();
+        game.Driver.Press("StartScreen." + open);
+        Input.mousePosition = new Vector3(300f, 900f, 0f);
+        game.Driver.Press(list + ".OnPointerDown");
+        Input.mousePosition = new Vector3(300f, 700f, 0f);
+        game.Driver.Frames(2);
+        game.Driver.Press(list + ".OnPointerUp");
+        game.Driver.Press(list + "." + click, 0);
+        Assert.Contains("screens: " + list, game.Driver.Show());
+    }
+
     [Fact]
     public void ShopBuysASkinWithGiftCoinsAndTheHenWearsIt()
     {
@@ -108,6 +124,10 @@ public class MenuTests
 
         game.Driver.Press("Skins.OnSkinClicked", 3);
         Assert.Contains("bird: army_chick idle_ak47", game.Driver.Show());
+        game.Driver.Press("StartScreen.OpenSkins");
+        Assert.Empty(Host.Errors);
+        Assert.Contains("0 pigeon shop, ", game.Driver.Show());
+        game.Driver.Press("Skins.CloseSkins");
         game.Driver.Press("StartScreen.Play");
         game.Driver.Wait(1);
         Assert.Contains("hen: run_ak47, skin army_chick", game.Driver.Show());
