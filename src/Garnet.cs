@@ -96,8 +96,8 @@ public class Garnet : Level
                 iter++;
                 int sd = Random.Range(prevRange, range);
                 // A candidate needs to be at least 4 slots from the first seed and from earlier
-                // specials, measured both ways round the ring for the specials.
-                bool canBeAdded = Mathf.Abs(indexOfFirstSeed - sd) >= 4;
+                // specials, measured both ways round the ring.
+                bool canBeAdded = Mathf.Abs(indexOfFirstSeed - sd) >= 4 && (indexOfFirstSeed < 0 || seedsOnRadiuses[i] - Mathf.Abs(indexOfFirstSeed - sd) >= 4);
                 foreach (var b in bombSeedsIndexes)
                 {
                     if (Mathf.Abs(b - sd) < 4 || seedsOnRadiuses[i] - Mathf.Abs(b - sd) < 4)
@@ -133,7 +133,7 @@ public class Garnet : Level
             {
                 iter++;
                 int sd = Random.Range(prevRange, range);
-                bool canBeAdded = Mathf.Abs(indexOfFirstSeed - sd) >= 4;
+                bool canBeAdded = Mathf.Abs(indexOfFirstSeed - sd) >= 4 && (indexOfFirstSeed < 0 || seedsOnRadiuses[i] - Mathf.Abs(indexOfFirstSeed - sd) >= 4);
                 foreach (var b in laserSeedsIndexes)
                 {
                     if (Mathf.Abs(b - sd) < 4 || seedsOnRadiuses[i] - Mathf.Abs(b - sd) < 4)
@@ -177,7 +177,7 @@ public class Garnet : Level
             {
                 iter++;
                 int sd = Random.Range(prevRange, range);
-                bool canBeAdded = Mathf.Abs(indexOfFirstSeed - sd) >= 4;
+                bool canBeAdded = Mathf.Abs(indexOfFirstSeed - sd) >= 4 && (indexOfFirstSeed < 0 || seedsOnRadiuses[i] - Mathf.Abs(indexOfFirstSeed - sd) >= 4);
                 foreach (var b in laserSeedsIndexes)
                 {
                     if (Mathf.Abs(b - sd) < 4 || seedsOnRadiuses[i] - Mathf.Abs(b - sd) < 4)

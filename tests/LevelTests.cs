@@ -278,7 +278,8 @@ public class LevelTests
         List<Seed> seeds = garnet.GetAllSeeds();
         int fire = seeds.FindIndex(s => s.seedType == Type.Fire);
         Assert.InRange(fire, 0, rings[0] - 1);
-        Assert.DoesNotContain(seeds.Take(rings[0]), s => (s.seedType == Type.Bomb || s.seedType == Type.Laser) && Math.Abs(seeds.IndexOf(s) - fire) < 4);
+        Assert.DoesNotContain(seeds.Take(rings[0]), s => (s.seedType == Type.Bomb || s.seedType == Type.Laser)
+            && Math.Min(Math.Abs(seeds.IndexOf(s) - fire), rings[0] - Math.Abs(seeds.IndexOf(s) - fire)) < 4);
 
         // A blast from the outer ring takes the second ring's last good seeds first.
         foreach (Seed seed in seeds.Skip(rings[0]).Take(rings[1]).Where(s => s.seedType == Type.Good))
