@@ -72,213 +72,213 @@ public class Watermelon : Level
 		currentRow = seedsOnRadiuses.Count - 1;
 		middle.transform.localScale = new Vector3(3f * radius, 3f * radius, 1f);
 		// Must match the position set in GetHenHolder.
-		henHolder.transform.localPosition = new Vector3(0f, radius - seedHeight * radius * (float)seedsOnRadiuses.Count + seedHeight, 0f);
+		henHolder.transform.localPosition = new Vector3(0f, radius - seedHeight * radius * seedsOnRadiuses.Count + seedHeight, 0f);
 		goodSeedsOnRadiuses = new List<int>();
-		Hen.Instance.correction = new Vector3(0f, 0f - seedHeight, 0f);
+		Hen.Instance.correction = new Vector3(0f, -seedHeight, 0f);
 		for (int i = 0; i < seedsOnRadiuses.Count; i++)
 		{
 			goodSeedsOnRadiuses.Add(0);
 		}
-		List<int> list = new List<int>();
-		List<int> list2 = new List<int>();
-		List<int> list3 = new List<int>();
-		List<int> list4 = new List<int>();
+		List<int> badSeedsIndexes = new List<int>();
+		List<int> bombSeedsIndexes = new List<int>();
+		List<int> laserSeedsIndexes = new List<int>();
+		List<int> colorSeedsIndexes = new List<int>();
 		// Seeded from the wall-clock second, so only 60 distinct layouts exist per configuration.
-		Random.InitState(Mathf.RoundToInt((float)System.DateTime.Now.Second * 1000f));
-		int num = 0;
-		int num2 = 0;
-		// Seeds go into one flat list; row j owns indices num2 up to, but not including, num. Bad,
-		// bomb, laser and colour positions are flat indices.
+		Random.InitState(Mathf.RoundToInt(System.DateTime.Now.Second * 1000f));
+		int range = 0;
+		int prevRange = 0;
+		// Seeds go into one flat list; row j owns indices prevRange up to, but not including, range.
+		// Bad, bomb, laser and colour positions are flat indices.
 		for (int j = 0; j < seedsOnRadiuses.Count; j++)
 		{
-			list2.Clear();
-			list.Clear();
-			list3.Clear();
-			list4.Clear();
-			num += seedsOnRadiuses[j];
-			int num3 = 0;
+			bombSeedsIndexes.Clear();
+			badSeedsIndexes.Clear();
+			laserSeedsIndexes.Clear();
+			colorSeedsIndexes.Clear();
+			range += seedsOnRadiuses[j];
+			int iter = 0;
 			// At most 100 tries per kind, so a crowded row can end up with fewer than asked for.
 			// Candidates closer than 4 indices to one already placed, either way round the row, are
 			// rejected.
-			while (list2.Count < bombsOnRadiuses[j] && num3 < 100)
+			while (bombSeedsIndexes.Count < bombsOnRadiuses[j] && iter < 100)
 			{
-				num3++;
-				int item = Random.Range(num2, num);
-				bool flag = true;
-				foreach (int item2 in list2)
+				iter++;
+				int candidate = Random.Range(prevRange, range);
+				bool canBeAdded = true;
+				foreach (int placed in bombSeedsIndexes)
 				{
-					if (Mathf.Abs(item2 - item) < 4 || seedsOnRadiuses[j] - Mathf.Abs(item2 - item) < 4)
+					if (Mathf.Abs(placed - candidate) < 4 || seedsOnRadiuses[j] - Mathf.Abs(placed - candidate) < 4)
 					{
-						flag = false;
+						canBeAdded = false;
 					}
 				}
-				if (flag)
+				if (canBeAdded)
 				{
-					list2.Add(item);
+					bombSeedsIndexes.Add(candidate);
 					// Bombs and lasers are flanked by bad seeds. These neighbours count toward
 					// badSeedsOnRadiuses[j] in the bad-seed loop below.
-					if (item + 1 < num)
+					if (candidate + 1 < range)
 					{
-						list.Add(item + 1);
+						badSeedsIndexes.Add(candidate + 1);
 					}
 					else
 					{
-						list.Add(num2);
+						badSeedsIndexes.Add(prevRange);
 					}
-					if (item - 1 >= num2)
+					if (candidate - 1 >= prevRange)
 					{
-						list.Add(item - 1);
+						badSeedsIndexes.Add(candidate - 1);
 					}
 					else
 					{
-						list.Add(num - 1);
+						badSeedsIndexes.Add(range - 1);
 					}
 				}
 			}
-			num3 = 0;
-			while (list3.Count < laserSeedsAmount[j] && num3 < 100)
+			iter = 0;
+			while (laserSeedsIndexes.Count < laserSeedsAmount[j] && iter < 100)
 			{
-				num3++;
-				int item3 = Random.Range(num2, num);
-				bool flag2 = true;
-				foreach (int item4 in list3)
+				iter++;
+				int candidate = Random.Range(prevRange, range);
+				bool canBeAdded = true;
+				foreach (int placed in laserSeedsIndexes)
 				{
-					if (Mathf.Abs(item4 - item3) < 4 || seedsOnRadiuses[j] - Mathf.Abs(item4 - item3) < 4)
+					if (Mathf.Abs(placed - candidate) < 4 || seedsOnRadiuses[j] - Mathf.Abs(placed - candidate) < 4)
 					{
-						flag2 = false;
+						canBeAdded = false;
 					}
 				}
-				foreach (int item5 in list2)
+				foreach (int placed in bombSeedsIndexes)
 				{
-					if (Mathf.Abs(item5 - item3) < 4 || seedsOnRadiuses[j] - Mathf.Abs(item5 - item3) < 4)
+					if (Mathf.Abs(placed - candidate) < 4 || seedsOnRadiuses[j] - Mathf.Abs(placed - candidate) < 4)
 					{
-						flag2 = false;
+						canBeAdded = false;
 					}
 				}
-				if (flag2)
+				if (canBeAdded)
 				{
-					list3.Add(item3);
-					if (item3 + 1 < num)
+					laserSeedsIndexes.Add(candidate);
+					if (candidate + 1 < range)
 					{
-						list.Add(item3 + 1);
+						badSeedsIndexes.Add(candidate + 1);
 					}
 					else
 					{
-						list.Add(num2);
+						badSeedsIndexes.Add(prevRange);
 					}
-					if (item3 - 1 >= num2)
+					if (candidate - 1 >= prevRange)
 					{
-						list.Add(item3 - 1);
+						badSeedsIndexes.Add(candidate - 1);
 					}
 					else
 					{
-						list.Add(num - 1);
+						badSeedsIndexes.Add(range - 1);
 					}
 				}
 			}
-			num3 = 0;
-			while (list4.Count < colorSeedsAmount[j] && num3 < 100)
+			iter = 0;
+			while (colorSeedsIndexes.Count < colorSeedsAmount[j] && iter < 100)
 			{
-				num3++;
-				int item6 = Random.Range(num2, num);
-				bool flag3 = true;
-				foreach (int item7 in list3)
+				iter++;
+				int candidate = Random.Range(prevRange, range);
+				bool canBeAdded = true;
+				foreach (int placed in laserSeedsIndexes)
 				{
-					if (Mathf.Abs(item7 - item6) < 4 || seedsOnRadiuses[j] - Mathf.Abs(item7 - item6) < 4)
+					if (Mathf.Abs(placed - candidate) < 4 || seedsOnRadiuses[j] - Mathf.Abs(placed - candidate) < 4)
 					{
-						flag3 = false;
+						canBeAdded = false;
 					}
 				}
-				foreach (int item8 in list2)
+				foreach (int placed in bombSeedsIndexes)
 				{
-					if (Mathf.Abs(item8 - item6) < 4 || seedsOnRadiuses[j] - Mathf.Abs(item8 - item6) < 4)
+					if (Mathf.Abs(placed - candidate) < 4 || seedsOnRadiuses[j] - Mathf.Abs(placed - candidate) < 4)
 					{
-						flag3 = false;
+						canBeAdded = false;
 					}
 				}
-				if (flag3)
+				if (canBeAdded)
 				{
-					list4.Add(item6);
+					colorSeedsIndexes.Add(candidate);
 				}
 			}
-			num3 = 0;
+			iter = 0;
 			// Only free positions become bad seeds; the quota already includes bomb and laser
 			// neighbours.
-			while (list.Count < badSeedsOnRadiuses[j] && num3 < 100)
+			while (badSeedsIndexes.Count < badSeedsOnRadiuses[j] && iter < 100)
 			{
-				num3++;
-				int item9 = Random.Range(num2, num);
-				if (!list4.Contains(item9) && !list.Contains(item9) && !list2.Contains(item9) && !list3.Contains(item9))
+				iter++;
+				int candidate = Random.Range(prevRange, range);
+				if (!colorSeedsIndexes.Contains(candidate) && !badSeedsIndexes.Contains(candidate) && !bombSeedsIndexes.Contains(candidate) && !laserSeedsIndexes.Contains(candidate))
 				{
-					list.Add(item9);
+					badSeedsIndexes.Add(candidate);
 				}
 			}
 			// Weights are scaled so a row's widths sum to 2 * angleAmplitude. Example: amplitude
 			// 45 and three weights of 100 give 30 degrees each.
-			List<float> list5 = new List<float>();
-			float num4 = 0f;
+			List<float> spaces = new List<float>();
+			float summ = 0f;
 			for (int k = 0; k < seedsOnRadiuses[j]; k++)
 			{
-				float item10 = ((list4.Contains(k + num2) || list2.Contains(k + num2) || list3.Contains(k + num2)) ? 100f : Random.Range(90f, 110f));
-				list5.Add(item10);
-				num4 += item10;
+				float space = ((colorSeedsIndexes.Contains(k + prevRange) || bombSeedsIndexes.Contains(k + prevRange) || laserSeedsIndexes.Contains(k + prevRange)) ? 100f : Random.Range(90f, 110f));
+				spaces.Add(space);
+				summ += space;
 			}
 			for (int l = 0; l < seedsOnRadiuses[j]; l++)
 			{
-				list5[l] *= 2f * angleAmplitude / num4;
+				spaces[l] *= 2f * angleAmplitude / summ;
 			}
 			// Centres run from -amplitude plus half the first width, each half of both
 			// neighbouring widths further on. The example above gives -30, 0 and 30.
-			List<float> list6 = new List<float>();
-			list6.Add((0f - angleAmplitude) + list5[0] / 2f);
-			float num5 = (0f - angleAmplitude) + list5[0] / 2f;
+			List<float> curAngles = new List<float>();
+			curAngles.Add(-angleAmplitude + spaces[0] / 2f);
+			float curAngle = -angleAmplitude + spaces[0] / 2f;
 			for (int m = 1; m < seedsOnRadiuses[j]; m++)
 			{
-				num5 += list5[m - 1] / 2f;
-				num5 += list5[m] / 2f;
-				list6.Add(num5);
+				curAngle += spaces[m - 1] / 2f;
+				curAngle += spaces[m] / 2f;
+				curAngles.Add(curAngle);
 			}
-			int num6 = 0;
+			int previousColor = 0;
 			for (int n = 0; n < seedsOnRadiuses[j]; n++)
 			{
-				Seed seed = Object.Instantiate(seedPrefab, seedHolder);
-				if (list.Contains(n + num2))
+				Seed seed = Instantiate(seedPrefab, seedHolder);
+				if (badSeedsIndexes.Contains(n + prevRange))
 				{
-					int num7;
+					int badColor;
 					// Keeps neighbouring seeds from sharing a colour index; good and bad seeds
-					// share num6. Each colour list needs at least two entries, or this loop never
-					// exits once num6 is 0.
-					for (num7 = Random.Range(0, badSeedsColors.Count); num7 == num6; num7 = Random.Range(0, badSeedsColors.Count))
+					// share previousColor. Each colour list needs at least two entries, or this loop
+					// never exits once previousColor is 0.
+					for (badColor = Random.Range(0, badSeedsColors.Count); badColor == previousColor; badColor = Random.Range(0, badSeedsColors.Count))
 					{
 					}
-					num6 = num7;
-					seed.SetColorBad(badSeedsColors[num7]);
+					previousColor = badColor;
+					seed.SetColorBad(badSeedsColors[badColor]);
 					seed.SetColorGood(goodSeedsColors[0]);
 					seed.InitType(Seed.SeedType.Bad);
 					badSeeds.Add(seed);
 				}
-				else if (list2.Contains(n + num2))
+				else if (bombSeedsIndexes.Contains(n + prevRange))
 				{
 					seed.InitType(Seed.SeedType.Bomb);
 				}
-				else if (list3.Contains(n + num2))
+				else if (laserSeedsIndexes.Contains(n + prevRange))
 				{
 					seed.InitType(Seed.SeedType.Laser);
 				}
-				else if (list4.Contains(n + num2))
+				else if (colorSeedsIndexes.Contains(n + prevRange))
 				{
 					seed.InitType(Seed.SeedType.Color);
 				}
 				else
 				{
 					seed.InitType(Seed.SeedType.Good);
-					int num8;
-					for (num8 = Random.Range(0, goodSeedsColors.Count); num8 == num6; num8 = Random.Range(0, goodSeedsColors.Count))
+					int goodColor;
+					for (goodColor = Random.Range(0, goodSeedsColors.Count); goodColor == previousColor; goodColor = Random.Range(0, goodSeedsColors.Count))
 					{
 					}
-					num6 = num8;
+					previousColor = goodColor;
 					seed.SetColorBad(badSeedsColors[0]);
-					seed.SetColorGood(goodSeedsColors[num8]);
+					seed.SetColorGood(goodSeedsColors[goodColor]);
 					goodSeedsOnRadiuses[j]++;
 					goodSeedCounter++;
 				}
@@ -296,41 +296,40 @@ public class Watermelon : Level
 				{
 					rand = 0f;
 				}
-				float f = seedHeight * (float)(j + 1) * radius;
-				float f2 = seedHeight * (float)j * radius;
-				float num9 = radius - f;
-				float num10 = radius - f2;
-				float num11 = list6[n] * ((float)System.Math.PI / 180f);
-				float num12 = list5[n] / (2f * angleAmplitude / (float)seedsAmount) * num9 * (5f / (float)seedsAmount) / radius * angleAmplitude / 46f;
-				float num13 = list5[n] / (2f * angleAmplitude / (float)seedsAmount) * num10 * (5f / (float)seedsAmount) / radius * angleAmplitude / 46f;
+				float innerShift = seedHeight * (j + 1) * radius;
+				float outerShift = seedHeight * j * radius;
+				float innerRadius = radius - innerShift;
+				float outerRadius = radius - outerShift;
+				float seedAngle = curAngles[n] * Mathf.Deg2Rad;
+				float innerWidth = spaces[n] / (2f * angleAmplitude / seedsAmount) * innerRadius * (5f / seedsAmount) / radius * angleAmplitude / 46f;
+				float outerWidth = spaces[n] / (2f * angleAmplitude / seedsAmount) * outerRadius * (5f / seedsAmount) / radius * angleAmplitude / 46f;
 				// Outer rows (small j) draw above inner ones, and within a row each seed draws
 				// below the previous. Example with 4 rows: row 0 starts at 200 and row 3 at 50.
 				// Rows keep separate bands only while they hold fewer than 50 seeds.
 				seed.SetLayer(50 * (seedsOnRadiuses.Count - j) - n);
-				Vector3 position = base.transform.position + new Vector3(num9 * Mathf.Sin(num11), num9 * Mathf.Cos(num11), 0f);
-				Quaternion rotation = Quaternion.Euler(new Vector3(0f, 0f, 0f - list6[n] + 180f));
-				List<Vector3> list7 = new List<Vector3>();
-				List<Vector3> list8 = new List<Vector3>();
+				List<Vector3> positions = new List<Vector3>();
+				List<Vector3> positionsOverlay = new List<Vector3>();
 				// Outline from the row's inner radius to its outer radius plus 0.01 overlap,
-				// divided by the parent scale. list8 repeats it grown by 0.05 on each side.
-				list7.Add(new Vector3((0f - num12) / base.transform.localScale.x / 2f, 0f, 0f));
-				list7.Add(new Vector3((0f - num13) / base.transform.localScale.x / 2f + rand, (0f - (seedHeight + 0.01f)) * radius / base.transform.localScale.x, 0f));
-				list7.Add(new Vector3(num13 / base.transform.localScale.x / 2f + randPrev, (0f - (seedHeight + 0.01f)) * radius / base.transform.localScale.x, 0f));
-				list7.Add(new Vector3(num12 / base.transform.localScale.x / 2f, 0f, 0f));
-				float num14 = 0.05f;
-				list8.Add(new Vector3((0f - num12) / base.transform.localScale.x / 2f - num14, num14, 0f));
-				list8.Add(new Vector3((0f - num13) / base.transform.localScale.x / 2f - num14, (0f - (seedHeight + 0.01f)) * radius / base.transform.localScale.x - num14, 0f));
-				list8.Add(new Vector3(num13 / base.transform.localScale.x / 2f + num14, (0f - (seedHeight + 0.01f)) * radius / base.transform.localScale.x - num14, 0f));
-				list8.Add(new Vector3(num12 / base.transform.localScale.x / 2f + num14, num14, 0f));
-				seed.SetLinePositions(list7, list8);
-				seed.transform.localPosition = new Vector3(num9 * Mathf.Sin(num11), num9 * Mathf.Cos(num11), 0f);
-				seed.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, 0f - list6[n] + 180f));
+				// divided by the parent scale. positionsOverlay repeats it grown by 0.05 on each
+				// side.
+				positions.Add(new Vector3(-innerWidth / transform.localScale.x / 2f, 0f, 0f));
+				positions.Add(new Vector3(-outerWidth / transform.localScale.x / 2f + rand, -(seedHeight + 0.01f) * radius / transform.localScale.x, 0f));
+				positions.Add(new Vector3(outerWidth / transform.localScale.x / 2f + randPrev, -(seedHeight + 0.01f) * radius / transform.localScale.x, 0f));
+				positions.Add(new Vector3(innerWidth / transform.localScale.x / 2f, 0f, 0f));
+				float overlayMargin = 0.05f;
+				positionsOverlay.Add(new Vector3(-innerWidth / transform.localScale.x / 2f - overlayMargin, overlayMargin, 0f));
+				positionsOverlay.Add(new Vector3(-outerWidth / transform.localScale.x / 2f - overlayMargin, -(seedHeight + 0.01f) * radius / transform.localScale.x - overlayMargin, 0f));
+				positionsOverlay.Add(new Vector3(outerWidth / transform.localScale.x / 2f + overlayMargin, -(seedHeight + 0.01f) * radius / transform.localScale.x - overlayMargin, 0f));
+				positionsOverlay.Add(new Vector3(innerWidth / transform.localScale.x / 2f + overlayMargin, overlayMargin, 0f));
+				seed.SetLinePositions(positions, positionsOverlay);
+				seed.transform.localPosition = new Vector3(innerRadius * Mathf.Sin(seedAngle), innerRadius * Mathf.Cos(seedAngle), 0f);
+				seed.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, -curAngles[n] + 180f));
 				seed.transform.localScale = new Vector3(1f, 1f, 1f);
 				seed.worm.transform.localScale = new Vector3(0.2f, 0.2f, 1f);
-				seed.viemka.transform.localScale = new Vector3(num12 * 0.2f, (0f - num12) * 0.1f, 1f);
-				seed.viemka.gameObject.SetActive(value: false);
+				seed.viemka.transform.localScale = new Vector3(innerWidth * 0.2f, -innerWidth * 0.1f, 1f);
+				seed.viemka.gameObject.SetActive(false);
 			}
-			num2 += seedsOnRadiuses[j];
+			prevRange += seedsOnRadiuses[j];
 		}
 		if (insectPresent)
 		{
@@ -384,29 +383,28 @@ public class Watermelon : Level
 	{
 		// Accessible means in the current row or an already cleared inner row. A seed not in the
 		// list gives -1 and is never accessible.
-		int num = seeds.IndexOf(seed);
-		int num2 = 0;
+		int index = seeds.IndexOf(seed);
+		int rowStart = 0;
 		for (int i = 0; i < currentRow; i++)
 		{
-			num2 += seedsOnRadiuses[i];
+			rowStart += seedsOnRadiuses[i];
 		}
-		return num >= num2;
+		return index >= rowStart;
 	}
 
 	public void UpdateSeedVisual()
 	{
-		int num = currentRow;
-		int num2 = 0;
-		int num3 = 0;
-		for (int i = 0; i < num; i++)
+		int firstIndex = 0;
+		int endIndex = 0;
+		for (int i = 0; i < currentRow; i++)
 		{
-			num2 += seedsOnRadiuses[i];
+			firstIndex += seedsOnRadiuses[i];
 		}
-		for (int j = 0; j < Mathf.Min(num + 1, seedsOnRadiuses.Count); j++)
+		for (int j = 0; j < Mathf.Min(currentRow + 1, seedsOnRadiuses.Count); j++)
 		{
-			num3 += seedsOnRadiuses[j];
+			endIndex += seedsOnRadiuses[j];
 		}
-		for (int k = num2; k < num3; k++)
+		for (int k = firstIndex; k < endIndex; k++)
 		{
 			seeds[k].isOnTopRadius = true;
 			seeds[k].UpdateVisual();
@@ -435,29 +433,29 @@ public class Watermelon : Level
 				// The insect's z rotation is its orbit angle, and its position is derived from it.
 				// At 90 degrees it sits straight above the centre, where InsectAppearCoroutine
 				// leaves it.
-				float num = insect.transform.eulerAngles.z;
-				num += Time.deltaTime * speed * 2.5f;
-				insect.transform.position = base.transform.position + new Vector3(radius * Mathf.Cos(num * ((float)System.Math.PI / 180f)), radius * Mathf.Sin(num * ((float)System.Math.PI / 180f)), 0f);
-				insect.transform.rotation = Quaternion.Euler(0f, 0f, num);
+				float insectAngle = insect.transform.eulerAngles.z;
+				insectAngle += Time.deltaTime * speed * 2.5f;
+				insect.transform.position = transform.position + new Vector3(radius * Mathf.Cos(insectAngle * Mathf.Deg2Rad), radius * Mathf.Sin(insectAngle * Mathf.Deg2Rad), 0f);
+				insect.transform.rotation = Quaternion.Euler(0f, 0f, insectAngle);
 			}
 		}
 	}
 
 	public override Transform GetHenHolder(Vector3 initialPosition)
 	{
-		henHolder.transform.localPosition = new Vector3(0f, radius - seedHeight * radius * (float)seedsOnRadiuses.Count + seedHeight, 0f);
+		henHolder.transform.localPosition = new Vector3(0f, radius - seedHeight * radius * seedsOnRadiuses.Count + seedHeight, 0f);
 		henHolder.transform.localRotation = Quaternion.Euler(0f, 0f, 90f);
 		return henHolder;
 	}
 
 	public override void IncreaseSeedCounter(Seed s)
 	{
-		int num = seeds.IndexOf(s);
-		int num2 = 0;
+		int index = seeds.IndexOf(s);
+		int rowStart = 0;
 		int i;
 		// Finds the row holding s. s must be in seeds, or i runs past the last row and indexing
 		// fails.
-		for (i = 0; i < goodSeedsOnRadiuses.Count && (num < num2 || num >= num2 + seedsOnRadiuses[i]); num2 += seedsOnRadiuses[i], i++)
+		for (i = 0; i < goodSeedsOnRadiuses.Count && (index < rowStart || index >= rowStart + seedsOnRadiuses[i]); rowStart += seedsOnRadiuses[i], i++)
 		{
 		}
 		goodSeedCounter++;
@@ -466,10 +464,10 @@ public class Watermelon : Level
 
 	public override void DecreaseSeedCounter(Seed s)
 	{
-		int num = seeds.IndexOf(s);
-		int num2 = 0;
+		int index = seeds.IndexOf(s);
+		int rowStart = 0;
 		int i;
-		for (i = 0; i < seedsOnRadiuses.Count && (num < num2 || num >= num2 + seedsOnRadiuses[i]); num2 += seedsOnRadiuses[i], i++)
+		for (i = 0; i < seedsOnRadiuses.Count && (index < rowStart || index >= rowStart + seedsOnRadiuses[i]); rowStart += seedsOnRadiuses[i], i++)
 		{
 		}
 		goodSeedCounter--;
@@ -521,19 +519,19 @@ public class Watermelon : Level
 			{
 				timer = duration;
 			}
-			foreach (GameObject item in notEatens)
+			foreach (GameObject g in notEatens)
 			{
-				item.SetActive(value: true);
-				item.GetComponent<SpriteRenderer>().enabled = true;
-				item.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f);
-				item.transform.position += new Vector3(0f, -10f * Time.deltaTime, 0f);
-				item.transform.Rotate(new Vector3(0f, 0f, -10f * Time.deltaTime));
+				g.SetActive(true);
+				g.GetComponent<SpriteRenderer>().enabled = true;
+				g.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f);
+				g.transform.position += new Vector3(0f, -10f * Time.deltaTime, 0f);
+				g.transform.Rotate(new Vector3(0f, 0f, -10f * Time.deltaTime));
 			}
 			yield return null;
 		}
-		foreach (GameObject item2 in notEatens)
+		foreach (GameObject g in notEatens)
 		{
-			Object.Destroy(item2);
+			Destroy(g);
 		}
 	}
 
@@ -541,9 +539,9 @@ public class Watermelon : Level
 	{
 		float duration = 0.33f;
 		float timer = 0f;
-		Vector3 startPosition = base.transform.position + new Vector3(0f, 3f, 0f);
-		Vector3 targetPosition = new Vector3(0f, base.transform.position.y + radius, 0f);
-		Insect newInsect = Object.Instantiate(insectPrefab);
+		Vector3 startPosition = transform.position + new Vector3(0f, 3f, 0f);
+		Vector3 targetPosition = new Vector3(0f, transform.position.y + radius, 0f);
+		Insect newInsect = Instantiate(insectPrefab);
 		newInsect.transform.position = startPosition;
 		newInsect.transform.rotation = Quaternion.Euler(0f, 0f, 90f);
 		while (timer < duration)
@@ -562,76 +560,76 @@ public class Watermelon : Level
 
 	public override void BombExplode(Seed bomb)
 	{
-		int num = seeds.IndexOf(bomb);
-		int num2 = 0;
+		int bombIndex = seeds.IndexOf(bomb);
+		int wormsEaten = 0;
 		// currentRow is cached because GoodSeedEaten below can decrement it mid-loop. The row
 		// ranges computed here must stay fixed.
-		int num3 = currentRow;
-		List<Seed> list = new List<Seed>();
-		int num4 = num;
-		int[] array = new int[2];
-		int[] array2 = new int[2];
-		// array[i] is the first flat index of row currentRow-i and array2[i] is one past its last.
-		// i = 0 is the current row and i = 1 the row just outside it. The Max keeps the sum empty
-		// when currentRow is 0.
+		int bombRow = currentRow;
+		List<Seed> toExplode = new List<Seed>();
+		int index = bombIndex;
+		int[] rowStarts = new int[2];
+		int[] rowEnds = new int[2];
+		// rowStarts[i] is the first flat index of row currentRow-i and rowEnds[i] is one past its
+		// last. i = 0 is the current row and i = 1 the row just outside it. The Max keeps the sum
+		// empty when currentRow is 0.
 		for (int i = 0; i < 2; i++)
 		{
-			for (int j = 0; j < num3 - i; j++)
+			for (int j = 0; j < bombRow - i; j++)
 			{
-				array[i] += seedsOnRadiuses[j];
+				rowStarts[i] += seedsOnRadiuses[j];
 			}
-			for (int k = 0; k < Mathf.Max(num3 - i + 1, 0); k++)
+			for (int k = 0; k < Mathf.Max(bombRow - i + 1, 0); k++)
 			{
-				array2[i] += seedsOnRadiuses[k];
+				rowEnds[i] += seedsOnRadiuses[k];
 			}
 		}
 		// When currentRow is 0 only the current row is hit.
-		for (int l = Mathf.Max(0, num3 - 1); l <= num3; l++)
+		for (int l = Mathf.Max(0, bombRow - 1); l <= bombRow; l++)
 		{
 			// The bomb is assumed to sit in the current row. For the outer row its offset is
 			// scaled by the ratio of row sizes; for example, offset 6 in a row of 12 maps to
 			// offset 12 in a row of 24, measured from that row's start.
-			num4 = ((l != num3) ? (array[num3 - l] + (num - array[0]) * seedsOnRadiuses[l] / seedsOnRadiuses[num3]) : num);
+			index = ((l != bombRow) ? (rowStarts[bombRow - l] + (bombIndex - rowStarts[0]) * seedsOnRadiuses[l] / seedsOnRadiuses[bombRow]) : bombIndex);
 			for (int m = 0; m < 2; m++)
 			{
-				num4++;
-				if (num4 < array2[num3 - l] && seeds[num4].seedState != Seed.SeedState.Eaten)
+				index++;
+				if (index < rowEnds[bombRow - l] && seeds[index].seedState != Seed.SeedState.Eaten)
 				{
-					list.Add(seeds[num4]);
-					if (seeds[num4].seedType == Seed.SeedType.Good)
+					toExplode.Add(seeds[index]);
+					if (seeds[index].seedType == Seed.SeedType.Good)
 					{
 						GoodSeedEaten(l);
 					}
-					else if (seeds[num4].seedType == Seed.SeedType.Bad && seeds[num4].seedState == Seed.SeedState.Worm)
+					else if (seeds[index].seedType == Seed.SeedType.Bad && seeds[index].seedState == Seed.SeedState.Worm)
 					{
-						num2++;
-						WormEaten(seeds[num4].wormSize);
+						wormsEaten++;
+						WormEaten(seeds[index].wormSize);
 					}
 				}
 			}
 			// The +1 makes the first decrement land on the mapped seed itself. So the outer row
-			// loses mapped-1 to mapped+2, while the current row loses num-2, num-1, num+1 and
-			// num+2 and never the bomb.
-			num4 = ((l != num3) ? (array[num3 - l] + (num - array[0]) * seedsOnRadiuses[l] / seedsOnRadiuses[num3] + 1) : num);
+			// loses mapped-1 to mapped+2, while the current row loses bombIndex-2, bombIndex-1,
+			// bombIndex+1 and bombIndex+2 and never the bomb.
+			index = ((l != bombRow) ? (rowStarts[bombRow - l] + (bombIndex - rowStarts[0]) * seedsOnRadiuses[l] / seedsOnRadiuses[bombRow] + 1) : bombIndex);
 			for (int n = 0; n < 2; n++)
 			{
-				num4--;
-				if (num4 > array[num3 - l] - 1 && seeds[num4].seedState != Seed.SeedState.Eaten)
+				index--;
+				if (index > rowStarts[bombRow - l] - 1 && seeds[index].seedState != Seed.SeedState.Eaten)
 				{
-					list.Add(seeds[num4]);
-					if (seeds[num4].seedType == Seed.SeedType.Good)
+					toExplode.Add(seeds[index]);
+					if (seeds[index].seedType == Seed.SeedType.Good)
 					{
 						GoodSeedEaten(l);
 					}
-					else if (seeds[num4].seedType == Seed.SeedType.Bad && seeds[num4].seedState == Seed.SeedState.Worm)
+					else if (seeds[index].seedType == Seed.SeedType.Bad && seeds[index].seedState == Seed.SeedState.Worm)
 					{
-						num2++;
-						WormEaten(seeds[num4].wormSize);
+						wormsEaten++;
+						WormEaten(seeds[index].wormSize);
 					}
 				}
 			}
 		}
-		StartCoroutine(ExplodeCoroutine(list));
+		StartCoroutine(ExplodeCoroutine(toExplode));
 	}
 
 	private IEnumerator ExplodeCoroutine(List<Seed> neighbours)
@@ -650,17 +648,17 @@ public class Watermelon : Level
 			{
 				timer = duration;
 			}
-			foreach (GameObject item in toExplode)
+			foreach (GameObject g in toExplode)
 			{
 				// Each detached seed moves 10 units per second along its own up axis for one
 				// second.
-				item.transform.position += 10f * Time.deltaTime * new Vector3(Mathf.Sin((0f - item.transform.rotation.eulerAngles.z) * ((float)System.Math.PI / 180f)), Mathf.Cos((0f - item.transform.rotation.eulerAngles.z) * ((float)System.Math.PI / 180f)), 0f);
+				g.transform.position += 10f * Time.deltaTime * new Vector3(Mathf.Sin(-g.transform.rotation.eulerAngles.z * Mathf.Deg2Rad), Mathf.Cos(-g.transform.rotation.eulerAngles.z * Mathf.Deg2Rad), 0f);
 			}
 			yield return null;
 		}
-		foreach (GameObject item2 in toExplode)
+		foreach (GameObject g in toExplode)
 		{
-			Object.Destroy(item2);
+			Destroy(g);
 		}
 	}
 
@@ -676,12 +674,12 @@ public class Watermelon : Level
 			float summRow = 0f;
 			for (int j = 0; j < currentRow; j++)
 			{
-				summRow += (float)seedsOnRadiuses[j];
+				summRow += seedsOnRadiuses[j];
 			}
 			int bdSeeds = 0;
 			for (int i = 0; i < seeds.Count; i++)
 			{
-				if ((float)i >= summRow && seeds[i].seedType == Seed.SeedType.Bad && seeds[i].seedState == Seed.SeedState.Default)
+				if (i >= summRow && seeds[i].seedType == Seed.SeedType.Bad && seeds[i].seedState == Seed.SeedState.Default)
 				{
 					badSeeds.Add(seeds[i]);
 					bdSeeds++;
@@ -691,36 +689,34 @@ public class Watermelon : Level
 			{
 				break;
 			}
-			int minInclusive = 0;
-			int maxExclusive = bdSeeds;
-			badSeeds[Random.Range(minInclusive, maxExclusive)].WormGetOut();
+			badSeeds[Random.Range(0, bdSeeds)].WormGetOut();
 			yield return new WaitForSeconds(5f);
 		}
 	}
 
 	public override Seed GetNextComboSeed(Seed seed)
 	{
-		int num = seeds.IndexOf(seed);
+		int index = seeds.IndexOf(seed);
 		// Scans forward and wraps past the end; with 10 seeds from index 8 it checks 9, 0, 1 and
 		// on to 7. Returns null if no uneaten good seed exists, whatever its row.
 		for (int i = 1; i < seeds.Count; i++)
 		{
-			int num2 = num + i;
-			if (num2 > seeds.Count - 1)
+			int next = index + i;
+			if (next > seeds.Count - 1)
 			{
-				num2 = num - seeds.Count + i;
+				next = index - seeds.Count + i;
 			}
-			if (seeds[num2].seedType == Seed.SeedType.Good && seeds[num2].seedState == Seed.SeedState.Default)
+			if (seeds[next].seedType == Seed.SeedType.Good && seeds[next].seedState == Seed.SeedState.Default)
 			{
-				return seeds[num2];
+				return seeds[next];
 			}
 		}
 		return null;
 	}
 
-    public override UnityEngine.Vector3 GetStartPosition()
+    public override Vector3 GetStartPosition()
     {
-        return new UnityEngine.Vector3(0, -0.5f, 0);
+        return new Vector3(0, -0.5f, 0);
     }
 
     public override FruitType GetFruitType()
