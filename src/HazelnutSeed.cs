@@ -5,7 +5,7 @@ public class HazelnutSeed : PistachioSeed
 		// Marks eaten, stops the worm, returns body or null.
 		seedState = SeedState.Eaten;
 		StopWorm();
-		if ((bool)body)
+		if (body)
 		{
 			return body.gameObject;
 		}

@@ -27,7 +27,7 @@ public class Insect : MonoBehaviour
 		buzz.Play();
 		if (BaseSceneManager<Gameplay>.Instance.GetLevelNumber() == 3)
 		{
-			tutorArrow.SetActive(value: true);
+			tutorArrow.SetActive(true);
 		}
 	}
 
@@ -41,9 +41,9 @@ public class Insect : MonoBehaviour
 	{
 		// Distance measured in units of a fifth of the x scale: at scale 2 and distance 0.8 this
 		// gives 2.
-		float num = (base.transform.position - point).magnitude / (base.transform.lossyScale.x * 0.2f);
+		float distance = (transform.position - point).magnitude / (transform.lossyScale.x * 0.2f);
 		// An eaten insect reports infinity so it never counts as near.
-		return eaten ? float.PositiveInfinity : num;
+		return eaten ? float.PositiveInfinity : distance;
 	}
 
 	public void WasEaten()
@@ -55,11 +55,11 @@ public class Insect : MonoBehaviour
 			pshik.Play();
 			chvak.Play();
 			buzz.Stop();
-			spineAnimation.SetActive(value: false);
+			spineAnimation.SetActive(false);
 			// Arrow may be unassigned outside level 3.
-			if ((bool)tutorArrow && tutorArrow.activeInHierarchy)
+			if (tutorArrow && tutorArrow.activeInHierarchy)
 			{
-				tutorArrow.SetActive(value: false);
+				tutorArrow.SetActive(false);
 			}
 		}
 	}

@@ -94,11 +94,11 @@ public class LevelIcon : MonoBehaviour
 		isNext = false;
 		if (isActive)
 		{
-			lockedPicture.gameObject.SetActive(value: false);
-			activePicture.gameObject.SetActive(value: true);
-			pictureForVideo.gameObject.SetActive(value: false);
-			passedPicture.gameObject.SetActive(value: false);
-			cloud.gameObject.SetActive(value: false);
+			lockedPicture.gameObject.SetActive(false);
+			activePicture.gameObject.SetActive(true);
+			pictureForVideo.gameObject.SetActive(false);
+			passedPicture.gameObject.SetActive(false);
+			cloud.gameObject.SetActive(false);
 			activeNumber.text = (n + 1).ToString();
 		}
 		else if (isVideo)
@@ -106,31 +106,31 @@ public class LevelIcon : MonoBehaviour
 			// From here on, Update decides which picture shows, so the locked picture set below
 			// holds only until the first frame.
 			isNext = true;
-			lockedPicture.gameObject.SetActive(value: true);
-			activePicture.gameObject.SetActive(value: false);
-			pictureForVideo.gameObject.SetActive(value: false);
-			passedPicture.gameObject.SetActive(value: false);
-			cloud.gameObject.SetActive(value: false);
+			lockedPicture.gameObject.SetActive(true);
+			activePicture.gameObject.SetActive(false);
+			pictureForVideo.gameObject.SetActive(false);
+			passedPicture.gameObject.SetActive(false);
+			cloud.gameObject.SetActive(false);
 			// The video state hides the empty-star outlines, and no star state is set for it.
-			blackStar1.gameObject.SetActive(value: false);
-			blackStar2.gameObject.SetActive(value: false);
-			blackStar3.gameObject.SetActive(value: false);
+			blackStar1.gameObject.SetActive(false);
+			blackStar2.gameObject.SetActive(false);
+			blackStar3.gameObject.SetActive(false);
 			number.text = (n + 1).ToString();
 		}
 		else if (isLocked)
 		{
-			lockedPicture.gameObject.SetActive(value: true);
-			activePicture.gameObject.SetActive(value: false);
-			pictureForVideo.gameObject.SetActive(value: false);
-			passedPicture.gameObject.SetActive(value: false);
-			cloud.gameObject.SetActive(value: false);
+			lockedPicture.gameObject.SetActive(true);
+			activePicture.gameObject.SetActive(false);
+			pictureForVideo.gameObject.SetActive(false);
+			passedPicture.gameObject.SetActive(false);
+			cloud.gameObject.SetActive(false);
 		}
 		else
 		{
-			lockedPicture.gameObject.SetActive(value: false);
-			activePicture.gameObject.SetActive(value: false);
-			pictureForVideo.gameObject.SetActive(value: false);
-			passedPicture.gameObject.SetActive(value: true);
+			lockedPicture.gameObject.SetActive(false);
+			activePicture.gameObject.SetActive(false);
+			pictureForVideo.gameObject.SetActive(false);
+			passedPicture.gameObject.SetActive(true);
 			cloud.gameObject.SetActive(hasFog);
 			number.text = (n + 1).ToString();
 			// The checks are cumulative and stars above 3 light none of the third star, so only 0
@@ -138,18 +138,18 @@ public class LevelIcon : MonoBehaviour
 			// or an earlier call left them in.
 			if (stars >= 1)
 			{
-				yellowStar1.gameObject.SetActive(value: true);
-				blackStar1.gameObject.SetActive(value: false);
+				yellowStar1.gameObject.SetActive(true);
+				blackStar1.gameObject.SetActive(false);
 			}
 			if (stars >= 2)
 			{
-				yellowStar2.gameObject.SetActive(value: true);
-				blackStar2.gameObject.SetActive(value: false);
+				yellowStar2.gameObject.SetActive(true);
+				blackStar2.gameObject.SetActive(false);
 			}
 			if (stars == 3)
 			{
-				yellowStar3.gameObject.SetActive(value: true);
-				blackStar3.gameObject.SetActive(value: false);
+				yellowStar3.gameObject.SetActive(true);
+				blackStar3.gameObject.SetActive(false);
 			}
 		}
 		// Runs for every state, but only the finished picture gets tinted. A fruit type with no
