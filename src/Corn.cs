@@ -288,7 +288,7 @@ public class Corn : Level
     /// </summary>
     private IEnumerator WormCoroutine()
     {
-        yield return new WaitForSeconds(2f);
+        yield return new WaitForSeconds(wormStartInterval);
         while (wormCounter > 0)
         {
             List<Seed> bads = seeds.FindAll(s => s.seedType == Seed.SeedType.Bad && s.seedState == Seed.SeedState.Default);
@@ -298,7 +298,7 @@ public class Corn : Level
                 continue;
             }
             bads[Random.Range(0, bads.Count)].WormGetOut();
-            yield return new WaitForSeconds(5f);
+            yield return new WaitForSeconds(wormInterval);
         }
     }
 

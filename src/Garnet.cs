@@ -820,7 +820,7 @@ public class Garnet : Level
 
     private IEnumerator WormCoroutine()
     {
-        yield return new WaitForSeconds(2.0f);
+        yield return new WaitForSeconds(wormStartInterval);
         while (wormCounter > 0)
         {
             List<Seed> badSeeds = new List<Seed>();
@@ -846,7 +846,7 @@ public class Garnet : Level
             yield return new WaitUntil(() => badSeeds[k].IsOpened());
             if(badSeeds[k].seedState == Seed.SeedState.Default)
                 badSeeds[k].WormGetOut();
-            yield return new WaitForSeconds(5.0f);
+            yield return new WaitForSeconds(wormInterval);
         }
     }
     public override Seed GetNextComboSeed(Seed seed)

@@ -735,7 +735,7 @@ public class Shrink : Level
     /// </summary>
     private IEnumerator WormCoroutine()
     {
-        yield return new WaitForSeconds(2f);
+        yield return new WaitForSeconds(wormStartInterval);
         while (wormCounter > 0)
         {
             List<Seed> bads = new List<Seed>();
@@ -751,7 +751,7 @@ public class Shrink : Level
                 yield break;
             }
             bads[Random.Range(0, bads.Count)].WormGetOut();
-            yield return new WaitForSeconds(5f);
+            yield return new WaitForSeconds(wormInterval);
         }
     }
 

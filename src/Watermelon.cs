@@ -664,7 +664,7 @@ public class Watermelon : Level
 
 	private IEnumerator WormCoroutine()
 	{
-		yield return new WaitForSeconds(2f);
+		yield return new WaitForSeconds(wormStartInterval);
 		// Drops a worm into a random untouched bad seed every 5 s. Only rows from currentRow
 		// inward are used, and the loop stops when none are left; this loop never changes
 		// wormCounter.
@@ -690,7 +690,7 @@ public class Watermelon : Level
 				break;
 			}
 			badSeeds[Random.Range(0, bdSeeds)].WormGetOut();
-			yield return new WaitForSeconds(5f);
+			yield return new WaitForSeconds(wormInterval);
 		}
 	}
 
