@@ -166,7 +166,7 @@ public class SkinManager : BaseGameManager<SkinManager>
         for (int i = 0; i < skinsCount; i++)
         {
             // Skips the video skins, which are unlocked only by watching videos.
-            if (!skinsUnlocked[i] && MainManager.GetInstance().GetCoins() >= prices[i] && i != 2 && i != 4 && i != skinFor3Video && i != skinFor3_1Video)
+            if (!skinsUnlocked[i] && MainManager.GetInstance().GetCoins() >= prices[i] && i != skinFor1Video && i != skinFor5Video && i != skinFor3Video && i != skinFor3_1Video)
             {
                 return true;
             }
@@ -185,7 +185,7 @@ public class SkinManager : BaseGameManager<SkinManager>
         int maxCouldBuy = 0;
         for (int i = 0; i < skinsCount; i++)
         {
-            if (!skinsUnlocked[i] && MainManager.GetInstance().GetCoins() >= prices[i] && i != 2 && i != 4 && i != skinFor3Video && i != skinFor3_1Video)
+            if (!skinsUnlocked[i] && MainManager.GetInstance().GetCoins() >= prices[i] && i != skinFor1Video && i != skinFor5Video && i != skinFor3Video && i != skinFor3_1Video)
             {
                 if (i > maxCouldBuy)
                 {

@@ -96,7 +96,7 @@ public class Skins : MonoBehaviour
                 priceHolders[i].gameObject.SetActive(true);
                 // Skins 2, 12, 4 and 14 are earned by videos, so their label shows videos left,
                 // not a coin price. This set must match the branches in OnSkinClicked.
-                if(i != 2 && i != 12 && i != 4 && i != 14) {
+                if(i != SkinManager.skinFor1Video && i != SkinManager.skinFor3Video && i != SkinManager.skinFor5Video && i != SkinManager.skinFor3_1Video) {
                     priceHolders[i].GetComponentInChildren<UnityEngine.UI.Text>().text = BaseGameManager<SkinManager>.GetInstance().GetSkinPrice(i).ToString();
                 } else {
                     priceHolders[i].GetComponentInChildren<UnityEngine.UI.Text>().text = BaseGameManager<SkinManager>.GetInstance().GetVideosLeftForVideoSkin(i).ToString();
@@ -172,19 +172,19 @@ public class Skins : MonoBehaviour
                 click.Play();
                 BaseGameManager<SkinManager>.GetInstance().SetCurrentSkin(n);
                 CloseSkins();
-            } else if(n == 2) {
+            } else if(n == SkinManager.skinFor1Video) {
                 if(BaseGameManager<AdsManager>.GetInstance().IsVideoReady()) {
                     BaseGameManager<AdsManager>.GetInstance().ShowVideo(SkinFor1Videocallback);
                 }
-            } else if(n == 12) {
+            } else if(n == SkinManager.skinFor3Video) {
                 if(BaseGameManager<AdsManager>.GetInstance().IsVideoReady()) {
                     BaseGameManager<AdsManager>.GetInstance().ShowVideo(SkinFor3Videocallback);
                 }
-            } else if(n == 4) {
+            } else if(n == SkinManager.skinFor5Video) {
                 if(BaseGameManager<AdsManager>.GetInstance().IsVideoReady()) {
                     BaseGameManager<AdsManager>.GetInstance().ShowVideo(SkinFor5Videocallback);
                 }
-            } else if(n == 14) {
+            } else if(n == SkinManager.skinFor3_1Video) {
                 if(BaseGameManager<AdsManager>.GetInstance().IsVideoReady()) {
                     BaseGameManager<AdsManager>.GetInstance().ShowVideo(SkinFor3_1Videocallback);
                 }
@@ -206,25 +206,25 @@ public class Skins : MonoBehaviour
     /// </summary>
     private void SkinFor1Videocallback(bool success) {
         if(success) {
-            VideoForVideoSkinWatched(2);
+            VideoForVideoSkinWatched(SkinManager.skinFor1Video);
         }
     }
 
     private void SkinFor3Videocallback(bool success) {
         if(success) {
-            VideoForVideoSkinWatched(12);
+            VideoForVideoSkinWatched(SkinManager.skinFor3Video);
         }
     }
 
     private void SkinFor5Videocallback(bool success) {
         if(success) {
-            VideoForVideoSkinWatched(4);
+            VideoForVideoSkinWatched(SkinManager.skinFor5Video);
         }
     }
 
     private void SkinFor3_1Videocallback(bool success) {
         if(success) {
-            VideoForVideoSkinWatched(14);
+            VideoForVideoSkinWatched(SkinManager.skinFor3_1Video);
         }
     }
 
