@@ -357,7 +357,7 @@ public class Corn : Level
     /// Aims at up to 5 random seeds that are neither eaten nor respawning and returns the score at
     /// once: 3 per bad seed and 1 per other. The seeds are eaten a second later.
     /// </summary>
-    public override int LaserHuyak(Seed laser)
+    public override int LaserExplode(Seed laser)
     {
         List<Seed> free = seeds.FindAll(s => s != laser && s.seedState != Seed.SeedState.Eaten && s.seedState != Seed.SeedState.Respawn);
         List<Seed> toExplode = new List<Seed>();

@@ -391,7 +391,7 @@ public class Gameplay : BaseSceneManager<Gameplay>
                 currentLevel.BombExplode(seed);
                 return;
             case Seed.SeedType.Laser:
-                int points = currentLevel.LaserHuyak(seed);
+                int points = currentLevel.LaserExplode(seed);
                 if (feeding != null)
                 {
                     feeding.AddScore(points);

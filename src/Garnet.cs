@@ -559,10 +559,10 @@ public class Garnet : Level
         }
     }
 
-    public override int LaserHuyak(Seed laser)
+    public override int LaserExplode(Seed laser)
     {
         int index = seeds.IndexOf(laser);
-        int forwardC = 0;
+        int wormsEaten = 0;
         List<Seed> neighbours = new List<Seed>();
         int forwardIndex = index;
         int apprSeedsCounter = 0;
@@ -604,7 +604,7 @@ public class Garnet : Level
         }
         
         StartCoroutine(LaserExplodeCoroutine(laser, neighbours));
-        // The score is 3 per bad seed hit and 1 per other seed; forwardC is never raised, so it
+        // The score is 3 per bad seed hit and 1 per other seed; wormsEaten is never raised, so it
         // adds nothing.
         int res = 0;
         foreach (Seed s in neighbours)
@@ -619,7 +619,7 @@ public class Garnet : Level
             }
         }
 
-        res += forwardC * 10;
+        res += wormsEaten * 10;
         return res;
     }
 

@@ -201,7 +201,7 @@ public class Level : MonoBehaviour
     {
     }
 
-    public virtual int LaserHuyak(Seed laser)
+    public virtual int LaserExplode(Seed laser)
     {
         return 0;
     }

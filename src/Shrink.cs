@@ -490,10 +490,10 @@ public class Shrink : Level
         insect = newInsect;
     }
 
-    public override int LaserHuyak(Seed laser)
+    public override int LaserExplode(Seed laser)
     {        
         int initialIndex = seeds.IndexOf(laser);
-        int fuckCounter = 0;
+        int wormsEaten = 0;
         // The laser is removed first, so seedsAmount and seeds below exclude it.
         ShrinkFruit(laser);
         List<Seed> toExplode = new List<Seed>();
@@ -541,7 +541,7 @@ public class Shrink : Level
                 result++;
             }
         }
-        result += fuckCounter * 10;
+        result += wormsEaten * 10;
         return result;
     }
 
@@ -626,7 +626,7 @@ public class Shrink : Level
     public override void BombExplode(Seed bomb)
     {
         int initialIndex = seeds.IndexOf(bomb);
-        int fuckCounter = 0;
+        int wormsEaten = 0;
         ShrinkFruit(bomb);
         List<Seed> toExplode = new List<Seed>();
         // ShrinkFruit took the bomb out of the list, so its right neighbour now sits at its old
@@ -652,7 +652,7 @@ public class Shrink : Level
                 }
                 if (seeds[currentIndex].seedType == Seed.SeedType.Bad && seeds[currentIndex].seedState == Seed.SeedState.Worm)
                 {
-                    fuckCounter++;
+                    wormsEaten++;
                     WormEaten(seeds[currentIndex].wormSize);
                 }
             }
@@ -678,7 +678,7 @@ public class Shrink : Level
                 }
                 if (seeds[currentIndex].seedType == Seed.SeedType.Bad && seeds[currentIndex].seedState == Seed.SeedState.Worm)
                 {
-                    fuckCounter++;
+                    wormsEaten++;
                     WormEaten(seeds[currentIndex].wormSize);
                 }
             }
